@@ -1,0 +1,9 @@
+public enum AnimationType
+{
+	Transparent,
+	SlideRight,
+	SlideLeft,
+	SlideTop,
+	SlideBottom,
+	Custom
+}

@@ -1,0 +1,52 @@
+using UnityEngine;
+using UnityEngine.Advertisements;
+using Prime31.ZestKit;
+
+namespace DalriVex.Center
+{
+    public class SGAds : MonoBehaviour
+    {
+        public delegate void DVideoResult(ShowResult result);
+
+        void Awake()
+        {
+            // Initializes with the Android ads id on every supported platform; the iOS id setting
+            // is never read here.
+            if (Advertisement.isSupported)
+                Advertisement.Initialize(SGCenter.instance.adsSettings.android.unityAdsId, false);
+            else
+                Debug.LogWarning("Unity Ads isn't supported on this platform");
+        }
+
+        public static bool IsVideoReady(bool rewarded = false)
+        {
+            // A null placement means the default video placement; rewarded uses "rewardedVideo".
+            return Advertisement.IsReady(rewarded ? "rewardedVideo" : null);
+        }
+
+        public static void ShowVideo(bool rewarded = false, DVideoResult callback = null)
+        {
+            // A call made while an ad is already showing returns without invoking the callback.
+            if (Advertisement.isShowing)
+                return;
+
+            Advertisement.Show(rewarded ? "rewardedVideo" : null, new ShowOptions {
+                resultCallback = (result) =>
+                {
+                    if (rewarded)
+                        SGAnalytics.NewDesignEvent("SGAds:RewardedVideo:" + result.ToString());
+                    else
+                        SGAnalytics.NewDesignEvent("SGAds:Video:" + result.ToString());
+
+                    if (callback != null)
+                        callback(result);
+                }
+            });
+        }
+
+        public static bool IsVideoShowing
+        {
+            get { return Advertisement.isShowing; }
+        }
+    }
+}
