@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Advertisements;
-using Prime31.ZestKit;
 
 namespace DalriVex.Center
 {

@@ -25,13 +25,13 @@ namespace DalriVex.Center
             instance = this;
 
             // iOS First
-            GameAnalytics.SettingsGA.UpdateGameKey(GAPlatform.GAPlatformiOS, SGCenter.instance.analyticsSettings.ios.gaKey);
+            GameAnalytics.SettingsGA.UpdateGameKey(GAPlatform.iOS, SGCenter.instance.analyticsSettings.ios.gaKey);
             // and then Android
-            GameAnalytics.SettingsGA.UpdateGameKey(GAPlatform.GAPlatformAndroid, SGCenter.instance.analyticsSettings.android.gaKey);
+            GameAnalytics.SettingsGA.UpdateGameKey(GAPlatform.Android, SGCenter.instance.analyticsSettings.android.gaKey);
             // iOS First
-            GameAnalytics.SettingsGA.UpdateSecretKey(GAPlatform.GAPlatformiOS, SGCenter.instance.analyticsSettings.ios.gaSecret);
+            GameAnalytics.SettingsGA.UpdateSecretKey(GAPlatform.iOS, SGCenter.instance.analyticsSettings.ios.gaSecret);
             // and then Android
-            GameAnalytics.SettingsGA.UpdateSecretKey(GAPlatform.GAPlatformAndroid, SGCenter.instance.analyticsSettings.android.gaSecret);
+            GameAnalytics.SettingsGA.UpdateSecretKey(GAPlatform.Android, SGCenter.instance.analyticsSettings.android.gaSecret);
 
             // Build versions are listed in the same iOS-then-Android order as the keys above.
             GameAnalytics.SettingsGA.Build = new string[] { SGCenter.instance.analyticsSettings.ios.buildVersion, SGCenter.instance.analyticsSettings.android.buildVersion };

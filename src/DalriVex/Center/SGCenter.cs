@@ -1,5 +1,4 @@
 using System;
-using Prime31.ZestKit;
 using Prime31;
 using UnityEngine;
 using DalriVex.Center.Client.Response;

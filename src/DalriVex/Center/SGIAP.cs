@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using Prime31.ZestKit;
 using Prime31;
 using UnityEngine;
 
