@@ -487,15 +487,13 @@ public class Game
 		int fractionLoyalValue = fractions.Select(o => o.Loyal).Sum();
 		// Loyalty points and months are added first, so the +25% survival bonus applies only to
 		// them and not to bank money. Example: a loyalty sum of 40 gives 80 and 12 months give
-		// 120; alive adds 50, for 250.
+		// 120; alive adds 50, for 250, and the "alive" row shows that 50.
 		bonus += fractionLoyalValue * 2;
 		
 		bonus += MonthCount * 10;
 		
-		if (isAlive)
-		{
-			bonus += Mathf.RoundToInt(bonus * 0.25f);
-		}
+		int aliveBonus = isAlive ? Mathf.RoundToInt(bonus * 0.25f) : 0;
+		bonus += aliveBonus;
 		
 		// Every 100000 in the bank is worth 15 points, e.g. 300000 gives 45.
 		int bankMoneyValue = Mathf.RoundToInt((float)MoneyInBank / 100000f * 15);
@@ -517,7 +515,7 @@ public class Game
 		{
 			{ string.Format("{0}%", (fractionLoyalValue * 10)), (fractionLoyalValue * 2).ToString() },
 			{ string.Format("{1} {0}", L._("month_short"), MonthCount), (MonthCount * 10).ToString() },
-			{ isAlive ? L._("yes") + " +25%" : L._("no"), isAlive ? Mathf.RoundToInt(bonus * 0.25f).ToString() : "0" },
+			{ isAlive ? L._("yes") + " +25%" : L._("no"), aliveBonus.ToString() },
 			{ MoneyInBank.ToString(), bankMoneyValue.ToString() },
 			
 		};
@@ -1015,6 +1013,7 @@ public class Game
 	
 	public void Save()
 	{
+		Options.SerializeToFile(this, SavePath);
 	}
 	
 	

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 [Serializable]
 public class ListPlus<T> : List<T>
 {
-	private System.Random rand = new System.Random();
+	[NonSerialized] private System.Random rand;
 	
     public ListPlus()
     {
@@ -14,7 +14,7 @@ public class ListPlus<T> : List<T>
 	
 	public T GetRandomValue()
 	{
-		return this[rand.Next(0, this.Count)];
+		return this[(rand ??= new System.Random()).Next(0, this.Count)];
 	}
 	
 	public T GetRandomValue(Func<T, bool> selector)
@@ -30,7 +30,7 @@ public class ListPlus<T> : List<T>
 		
 		if (r.Count == 0) return default(T);
 
-		return r[rand.Next(0, r.Count())];
+		return r[(rand ??= new System.Random()).Next(0, r.Count())];
 	}
 
 	public T GetFirst(Func<T, bool> selector)

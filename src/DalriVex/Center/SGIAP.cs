@@ -183,6 +183,14 @@ namespace DalriVex.Center
 
         public static void RestoreTransactions(DRestoreResult callback)
         {
+            // The billing lists the ids of the products the player owns; only those loaded from
+            // the store as this app's products are reported.
+            IAP.restoreCompletedTransactions(productId =>
+            {
+                IAPProduct product;
+                if (instance.storeProducts.TryGetValue(productId, out product))
+                    callback(product);
+            });
         }
 
         #endregion
