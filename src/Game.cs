@@ -528,15 +528,15 @@ public class Game
 		
 		if (Difficulty == 0)
 		{
-			SGStoreGameServices.SubmitScore("YOUR_LEADERBOARD_ID_DIFFICULTY_0", TotalScore);
+			SGStoreGameServices.SubmitScore("YOUR_LEADERBOARD_ID_EASY", TotalScore);
 		}
 		else if (Difficulty == 1)
 		{
-			SGStoreGameServices.SubmitScore("YOUR_LEADERBOARD_ID_DIFFICULTY_1", TotalScore);
+			SGStoreGameServices.SubmitScore("YOUR_LEADERBOARD_ID_NORMAL", TotalScore);
 		}
 		else if (Difficulty == 2)
 		{
-			SGStoreGameServices.SubmitScore("YOUR_LEADERBOARD_ID_DIFFICULTY_2", TotalScore);
+			SGStoreGameServices.SubmitScore("YOUR_LEADERBOARD_ID_HARD", TotalScore);
 		}
 	}
 	
@@ -853,6 +853,8 @@ public class Game
 	
 	public void NextMonth()
 	{
+		// Cleared first, so a month in which a revolution forms or runs replays no earlier attempt.
+		killer = KillerStatus.None;
 		foreach (var item in Addons)
 		{
 			item.EndMonth();
@@ -950,7 +952,6 @@ public class Game
 				}
 			}
 			
-			killer = KillerStatus.None;
 			if (KillerList.Count > 0)
 			{
 				float value = 100;

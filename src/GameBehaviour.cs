@@ -1123,15 +1123,15 @@ public class GameBehaviour : MonoBehaviour
             {
                 if (Game.inst.Difficulty == 0)
                 {
-                    DalriVex.Center.SGStoreGameServices.ShowLeaderboard("LEADERBOARD_ID_EASY");
+                    DalriVex.Center.SGStoreGameServices.ShowLeaderboard("YOUR_LEADERBOARD_ID_EASY");
                 }
                 else if (Game.inst.Difficulty == 1)
                 {
-                    DalriVex.Center.SGStoreGameServices.ShowLeaderboard("LEADERBOARD_ID_NORMAL");
+                    DalriVex.Center.SGStoreGameServices.ShowLeaderboard("YOUR_LEADERBOARD_ID_NORMAL");
                 }
                 else if (Game.inst.Difficulty == 2)
                 {
-                    DalriVex.Center.SGStoreGameServices.ShowLeaderboard("LEADERBOARD_ID_HARD");
+                    DalriVex.Center.SGStoreGameServices.ShowLeaderboard("YOUR_LEADERBOARD_ID_HARD");
                 }
             }
         }

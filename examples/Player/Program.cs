@@ -1,5 +1,6 @@
 // The start: the host's part of the player. Registers the game's two scenes, starts the main menu
-// on the engine stand-in with a data folder, and reads typed commands, one a line.
+// on the engine stand-in with a data folder, and reads typed commands, one a line. Log lines
+// (opened URLs among them) are printed as they come.
 using System;
 using System.Globalization;
 using System.IO;
@@ -16,7 +17,6 @@ static class Program
 		Directory.CreateDirectory(dataFolder);
 
 		UnityEngine.Player.LogAdded += line => Console.WriteLine("log: " + line);
-		UnityEngine.Player.UrlOpened += url => Console.WriteLine("url: " + url);
 		UnityEngine.Player.RegisterScene("mainMenu", typeof(MainMenu), typeof(TouchHelper));
 		UnityEngine.Player.RegisterScene("game", typeof(GameBehaviour), typeof(TouchHelper));
 		UnityEngine.Player.Start("mainMenu", dataFolder);

@@ -34,7 +34,6 @@ namespace UnityEngine
 		static readonly List<string> log = new List<string>(), urls = new List<string>();
 
 		public static event Action<string> LogAdded;
-		public static event Action<string> UrlOpened;
 
 		public static void RegisterScene(string name, params Type[] components)
 		{
@@ -134,7 +133,6 @@ namespace UnityEngine
 		{
 			lock (urls) urls.Add(url);
 			AddLog("OpenURL: " + url);
-			UrlOpened?.Invoke(url);
 		}
 
 		/// The app goes away: OnApplicationPause(true) to every behaviour, every object destroyed, prefs saved.

@@ -165,7 +165,7 @@ public class GameTests
 	}
 
 	[Fact]
-	public void SaveAndResume_GoesOnFromTheStageAfterTheAnsweredDecision()
+	public void SaveAndResume_AfterAKillGoesOnFromTheStageAfterTheAnsweredDecision()
 	{
 		var data = NewFolder();
 		StartMenu(data);
@@ -174,8 +174,8 @@ public class GameTests
 		Tap(L._("apply"));
 		var loyal = Game.inst.AllFractions.Select(f => f.Loyal).ToArray();
 		int money = Game.inst.Money;
-		Player.Stop();
 
+		// The app is killed (no pause, no OnDestroy): only the game's own saves are on disk.
 		StartMenu(data);
 		Assert.NotNull(Game.inst);
 		Tap(L._("play"));
@@ -324,21 +324,26 @@ public class GameTests
 		Assert.Equal(new[] { FractionEnum.Army }, game.KillerList.ToArray());
 		Assert.Equal(KillerStatus.Fail, game.killer);
 
-		// Won back, he gives up.
-		army.Loyal = 5;
+		// The next month a revolution forms instead, and no attempt is made.
+		army.Power = 6;
+		game.GetFraction(FractionEnum.Worker).Loyal = 2;
 		game.NextMonth();
-		Assert.Equal(-1, army.KillerProgress);
+		Assert.NotNull(game.Revolt);
+		Assert.Equal(KillerStatus.None, game.killer);
 
-		// Three killers always strike home.
+		// Four plot, one is won back and gives up; three killers always strike home.
 		game = NewGame();
-		foreach (var name in new[] { FractionEnum.Army, FractionEnum.Worker, FractionEnum.Landowner })
+		foreach (var name in new[] { FractionEnum.Army, FractionEnum.Worker, FractionEnum.Landowner, FractionEnum.FSO })
 		{
 			game.GetFraction(name).Loyal = 1;
 			game.GetFraction(name).Power = 0;
 		}
-		for (int i = 0; i < 3; i++)
-			game.NextMonth();
-		Assert.Equal(3, game.KillerList.Count);
+		game.NextMonth();
+		game.GetFraction(FractionEnum.Army).Loyal = 5;
+		game.NextMonth();
+		Assert.Equal(-1, game.GetFraction(FractionEnum.Army).KillerProgress);
+		game.NextMonth();
+		Assert.Equal(new[] { FractionEnum.Worker, FractionEnum.Landowner, FractionEnum.FSO }, game.KillerList.OrderBy(n => n).ToArray());
 		Assert.Equal(KillerStatus.Success, game.killer);
 	}
 

@@ -132,6 +132,11 @@ namespace DalriVex.Center.Client
                     error = -2;
                     message = "Unreadable answer from " + serverUrl + action + ": " + e.Message;
                 }
+                catch (Exception e)
+                {
+                    error = -1;
+                    message = e.Message;
+                }
 
                 if (callback == null)
                     return;
