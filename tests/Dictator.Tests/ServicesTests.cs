@@ -200,6 +200,8 @@ public class ServicesTests
 		{
 			var formatter = new CurrencyFormatter();
 			Assert.Equal("£4.99", formatter.FormatCurrency("GBP", 4.99));
+			Assert.Equal("$4.99", formatter.FormatCurrency("USD", 4.99));
+			Assert.Equal("4,99 €", formatter.FormatCurrency("EUR", 4.99));
 			Assert.Equal("4.99 XYZ", formatter.FormatCurrency("XYZ", 4.99));
 		}
 		finally { CultureInfo.CurrentCulture = culture; }

@@ -375,12 +375,13 @@ namespace DalriVex.Center
                 // the culture name off index 1. An empty row gives an empty array, so d[1] throws
                 // into the catch below.
                 var d = r.Split(new char[] { '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                // Spaces in the culture name are dropped first, so "en - US" loads as "en-US".
                 // Any failure for one row is swallowed here, whether it has fewer than two columns
                 // or a culture name that CultureInfo rejects. That row is skipped with no warning,
                 // and its code falls back to the plain format in FormatCurrency unless a later row
                 // for the same code loads.
                 try {
-                    var culture = new CultureInfo(d[1]);
+                    var culture = new CultureInfo(d[1].Replace(" ", ""));
 
                     // A duplicate is only detected for a row whose culture loaded; the warning
                     // logs the whole ignored row.
