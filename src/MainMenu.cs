@@ -94,6 +94,7 @@ public class MainMenu: MonoBehaviour{
         if (message != String.Empty) message = String.Empty;
         else if ("DrawMainButtons" == win.CurrentWindow) Application.Quit();
         else if ("DrawPlayGame" == win.CurrentWindow || "DrawOptions" == win.CurrentWindow) win.ShowWindow("DrawMainButtons", true);
+        else if ("DrawSelectLanguage" == win.CurrentWindow) win.ShowWindow("DrawOptions", true);
         else if ("DrawNewGame" == win.CurrentWindow) win.ShowWindow("DrawPlayGame", true);
         else if ("DrawStartGame" == win.CurrentWindow) win.ShowWindow("DrawPlayGame", true);
         else if ("DrawSelectAddons" == win.CurrentWindow) win.ShowWindow("DrawNewGame", true);
@@ -194,7 +195,6 @@ public class MainMenu: MonoBehaviour{
         if (GUILayout.Button(String.Empty, "v_button", optionsShare)){
             SGAnalytics.NewDesignEvent("Menu:Vk");
             Application.OpenURL("https://vk.com/examplestudio");
-            SGStoreGameServices.ShowAchievements();
         }
         GUILayout.EndHorizontal();
 

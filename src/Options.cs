@@ -168,7 +168,7 @@ public class Options
 		
 		try
 		{
-			outStream = new FileStream(fileName, FileMode.OpenOrCreate);
+			outStream = new FileStream(fileName, FileMode.Create);
 			BinaryFormatter bf = new BinaryFormatter();
 			bf.Serialize(outStream, obj);
 		}

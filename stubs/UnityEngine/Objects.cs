@@ -300,7 +300,8 @@ namespace UnityEngine
 				objects.Remove(go);
 				return;
 			}
-			var comp = (Component)obj;
+			var comp = obj as Component;
+			if (comp == null) { obj.destroyed = true; return; } // an asset, such as a texture
 			if (comp is MonoBehaviour m)
 			{
 				if (!quiet && m.awake)

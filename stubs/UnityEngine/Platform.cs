@@ -235,7 +235,7 @@ namespace UnityEngine
 
 	/// No Java here: java/util/Locale answers from the machine's culture; void calls on other classes are logged,
 	/// calls that must return something from them throw, as on a device without that class.
-	public class AndroidJavaObject
+	public class AndroidJavaObject : IDisposable
 	{
 		readonly string cls;
 		readonly CultureInfo locale;
@@ -267,6 +267,8 @@ namespace UnityEngine
 		public void CallStatic(string methodName, params object[] args) { Answer(methodName, args, null); }
 		public T CallStatic<T>(string methodName, params object[] args) { return (T)Answer(methodName, args, typeof(T)); }
 		public T GetStatic<T>(string fieldName) { return (T)Answer(fieldName, null, typeof(T)); }
+		/// No Java reference is held here, so there is nothing to release.
+		public void Dispose() { }
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject

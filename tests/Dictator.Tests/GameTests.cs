@@ -449,7 +449,12 @@ public class GameTests
 		game.GetFraction(FractionEnum.Army).Loyal = 1;
 		game.GetFraction(FractionEnum.Worker).Loyal = 1;
 		game.NextMonth();
+		// Saved over a longer file, it leaves none of that file behind.
+		File.WriteAllBytes(Game.SavePath, new byte[1 << 20]);
 		game.Save();
+		string fresh = Path.Combine(Path.GetDirectoryName(Game.SavePath), "fresh.o");
+		Options.SerializeToFile(game, fresh);
+		Assert.Equal(File.ReadAllBytes(fresh), File.ReadAllBytes(Game.SavePath));
 
 		var loaded = Game.TryGet();
 		Assert.NotNull(loaded);

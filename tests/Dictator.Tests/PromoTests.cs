@@ -105,10 +105,40 @@ public class PromoTests : IDisposable
     public void TapOnThePromoReportsItClickedAndOpensItsApplicationLink()
     {
         StartGameWithPromo();
+        // A second tap while the first is being answered sends nothing more.
+        Player.Tap(960, 540);
         TapBanner(960, 540);
+        SpinWait.SpinUntil(() => server.Reports.Count > 1, 1000);
 
         Assert.True(Assert.Single(server.Reports).Clicked);
         Assert.Equal(new[] { "market://details?id=com.example.promo" }, Player.OpenedUrls);
+        Assert.DoesNotContain(Player.Log, l => l.StartsWith("SGCenter client callback failed"));
+    }
+
+    [Fact]
+    public void AnOfferWhoseImageFailsToDownloadIsNotShown()
+    {
+        string promoData = Path.Combine(data, "PromoData");
+        Directory.CreateDirectory(promoData);
+        foreach (string file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PromoData")))
+            if (Path.GetFileName(file) != "offer1_portrait.png")
+                File.Copy(file, Path.Combine(promoData, Path.GetFileName(file)));
+        var brokenServer = new PromoServer.Server(promoData);
+        brokenServer.Start(url);
+        try
+        {
+            Player.Start("mainMenu", data);
+            RunUntil(() => Player.Log.Any(l => l.StartsWith("SGCenter successfully initialized")));
+            for (int i = 0; i < 200; i++)
+            {
+                Player.Frame();
+                Thread.Sleep(10);
+            }
+            Assert.False(SGPromo.IsPromoReady);
+            StartGame();
+            Assert.False(SGPromo.IsShowingBanner);
+        }
+        finally { brokenServer.Stop(); }
     }
 
     [Fact]

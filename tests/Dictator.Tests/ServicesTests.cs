@@ -159,6 +159,13 @@ public class ServicesTests
 		Assert.Contains("YOUR_ACHIEVEMENT_ID_ACTION_36 unlocked", shown);
 		Assert.Contains("YOUR_ACHIEVEMENT_ID_ACTIONS 1 steps", shown);
 		Assert.Contains("GameAnalytics design event: AchievementUnlocked:YOUR_ACHIEVEMENT_ID_ACTION_36", Player.Log);
+
+		// The sign-in answered, neither of its handlers waits for a later one; signed out, the menu offers it again.
+		Assert.Null(typeof(GPGManager).GetField("authenticationFailedEvent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
+		SGStoreGameServices.Logout();
+		Assert.False(SGStoreGameServices.IsConnected);
+		Player.Frame();
+		Assert.True(Shows("Google Play Games"), Player.Show());
 		Player.Stop();
 	}
 

@@ -376,8 +376,8 @@ namespace DalriVex.Center
                 // into the catch below.
                 var d = r.Split(new char[] { '\t' }, StringSplitOptions.RemoveEmptyEntries);
                 // Spaces in the culture name are dropped first, so "en - US" loads as "en-US".
-                // Any failure for one row is swallowed here, whether it has fewer than two columns
-                // or a culture name that CultureInfo rejects. That row is skipped with no warning,
+                // Any failure for one row is caught here, whether it has fewer than two columns
+                // or a culture name that CultureInfo rejects. That row is skipped with a warning,
                 // and its code falls back to the plain format in FormatCurrency unless a later row
                 // for the same code loads.
                 try {
@@ -390,7 +390,8 @@ namespace DalriVex.Center
                     } else {
                         Debug.LogWarning(string.Format("ERROR in load cultures. {0} is have multiply cultures: {1}", d[0], r));
                     }
-                } catch (System.Exception) {
+                } catch (System.Exception e) {
+                    Debug.LogWarning(string.Format("ERROR in load cultures. Skipped {0}: {1}", r, e.Message));
                 }
             }
         }

@@ -9,10 +9,9 @@ namespace DalriVex.Center
 
         void Awake()
         {
-            // Initializes with the Android ads id on every supported platform; the iOS id setting
-            // is never read here.
+            // Initializes with the iOS ads id on iOS and with the Android one everywhere else.
             if (Advertisement.isSupported)
-                Advertisement.Initialize(SGCenter.instance.adsSettings.android.unityAdsId, false);
+                Advertisement.Initialize(Application.platform == RuntimePlatform.IPhonePlayer ? SGCenter.instance.adsSettings.ios.unityAdsId : SGCenter.instance.adsSettings.android.unityAdsId, false);
             else
                 Debug.LogWarning("Unity Ads isn't supported on this platform");
         }

@@ -343,11 +343,17 @@ namespace DalriVex.Center
         }        
 
         /// <summary>
-        /// Each offer gets up to 3 attempts, 5 s apart. An offer is kept once either image is
-        /// non-null; after 3 failures it is dropped.
+        /// Each offer gets up to 3 attempts, 5 s apart. An offer is kept once both images have
+        /// downloaded; after 3 failures it is dropped. The textures of the offers it replaces are
+        /// destroyed, except those of the banner on screen.
         /// </summary>
         private IEnumerator UpdateOffersCoroutine()
         {
+            foreach (var old in offers.Where(o => o != showingPromo))
+            {
+                Destroy(old.landscapeImage);
+                Destroy(old.portraitImage);
+            }
             offers.Clear();
             foreach (var offer in sgCenterClient.Offers)
             {
@@ -364,7 +370,7 @@ namespace DalriVex.Center
 
                     wwwp.LoadImageIntoTexture(poffer.portraitImage);
 
-                    if (poffer.landscapeImage != null || poffer.portraitImage != null)
+                    if (string.IsNullOrEmpty(www.error) && string.IsNullOrEmpty(wwwp.error))
                     {
                         offers.Add(poffer);
                         break;
@@ -442,12 +448,13 @@ namespace DalriVex.Center
         }
 
         /// <summary>
-        /// The banner stays up, showing LOADING, until the server answers. result true reports
-        /// Clicked and opens the store link; false, from the close button, reports Showed.
+        /// The banner stays up, showing LOADING, until the server answers; taps meanwhile are
+        /// ignored. result true reports Clicked and opens the store link; false, from the close
+        /// button, reports Showed.
         /// </summary>
         private void HideBanner(bool result)
         {
-            if (!IsShowingBanner)
+            if (!IsShowingBanner || loading)
                 return;
 
             loading = true;

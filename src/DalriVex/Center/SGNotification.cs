@@ -23,8 +23,7 @@ namespace DalriVex.Center
 
         public static void SendNotification(int id, long delay, string title, string message, Color32 bgColor, bool sound = true, bool vibrate = true, bool lights = true, string bigIcon = "")
         {
-            AndroidJavaClass notificationManager = new AndroidJavaClass (fullClassName);
-
+            using (AndroidJavaClass notificationManager = new AndroidJavaClass (fullClassName))
             if (notificationManager != null)
             {
                 // The delay is passed in milliseconds and the colour is packed as 0xRRGGBB, e.g.
@@ -45,8 +44,7 @@ namespace DalriVex.Center
 
         public static void SendRepeatingNotification(int id, long delay, long timeout, string title, string message, Color32 bgColor, bool sound = true, bool vibrate = true, bool lights = true, string bigIcon = "")
         {
-            AndroidJavaClass notificationManager = new AndroidJavaClass (fullClassName);
-
+            using (AndroidJavaClass notificationManager = new AndroidJavaClass (fullClassName))
             if (notificationManager != null)
             {
                 // Both delay and repeat interval are passed in milliseconds; the message is passed
@@ -64,8 +62,7 @@ namespace DalriVex.Center
         /// </summary>
         public static void CancelNotification(int id)
         {
-            AndroidJavaClass notificationManager = new AndroidJavaClass (fullClassName);
-
+            using (AndroidJavaClass notificationManager = new AndroidJavaClass (fullClassName))
             if (notificationManager != null)
             {
                 notificationManager.CallStatic("CancelNotification", id);

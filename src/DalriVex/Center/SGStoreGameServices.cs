@@ -45,22 +45,24 @@ namespace DalriVex.Center
         {
             Debug.Log("Connecting to Play Services...");
 
-            // Declared null first so each handler can refer to itself when it unsubscribes after
-            // firing.
+            // Declared null first so each handler can refer to itself and to the other when both
+            // unsubscribe after either fires.
             Action<string> successDelegate = null;
+            Action<string> failDelegate = null;
             successDelegate = delegate(string data)
             {
                 GPGManager.authenticationSucceededEvent -= successDelegate;                
+                GPGManager.authenticationFailedEvent -= failDelegate;
                 connected = true;
                 Debug.Log("StoreGameServices Connected!");
                 if (callback != null)
                     callback(true, data);
             };
 
-            Action<string> failDelegate = null;
             failDelegate = delegate(string data)
             {
                 GPGManager.authenticationFailedEvent -= failDelegate;                
+                GPGManager.authenticationSucceededEvent -= successDelegate;
                 connected = false;
                 Debug.LogWarning("StoreGameServices Failed to connect! " + data);
                 if (callback != null)
@@ -78,6 +80,7 @@ namespace DalriVex.Center
         public static void Logout()
         {
             PlayGameServices.signOut();
+            connected = false;
         }
 
         public static void ShowLeaderboards()
