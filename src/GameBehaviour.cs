@@ -13,7 +13,7 @@ public class GameBehaviour : MonoBehaviour
   
     private IAdvice currentAdvice;
 
-    private News currentnews;
+    private News currentNews;
     private List<PoliticalAction> currentActionList;
    
 
@@ -24,7 +24,7 @@ public class GameBehaviour : MonoBehaviour
     private bool needShowPoliceReport;
     private int selectedGroup;
     private FractionEnum selectedFraction;
-    private string windowtitletext;
+    private string windowTitleText;
     private Vector2 scroll;
     private float startFlow;
     private string creditMoney;
@@ -119,7 +119,7 @@ public class GameBehaviour : MonoBehaviour
     /// Gesture threshold is 1% of screen height. Buttons ignore clicks once a drag has covered this
     /// distance, and a horizontal swipe needs five times this distance.
     /// </summary>
-    private float GetsureLenght
+    private float GestureLength
     {
         get
         {
@@ -128,28 +128,28 @@ public class GameBehaviour : MonoBehaviour
     }
     /// <summary>
     /// Touch gestures. A swipe counts only when its horizontal travel is more than 5 ×
-    /// GetsureLenght and more than twice its vertical travel. In that case it sets the one-shot
-    /// rightSlide or LeftSlide flag, which BottomPanel consumes on the next GUI pass.
+    /// GestureLength and more than twice its vertical travel. In that case it sets the one-shot
+    /// rightSlide or leftSlide flag, which BottomPanel consumes on the next GUI pass.
     /// </summary>
     private void Start()
     {
         TouchHelper.Instance.OnTouchDownEvent += (pos, arg2) =>
         {
             rightSlide = false;
-            LeftSlide = false;
+            leftSlide = false;
             dragPos = pos;
             startPos = pos;
             dragLen = 0;
         };
         TouchHelper.Instance.OnTouchUpEvent += (pos, arg2) =>
         {
-            float px = Mathf.Abs(pos.y - startPos.y);
-            float py = Mathf.Abs(pos.x - startPos.x);
-            if (py > GetsureLenght * 5 && py > px * 2)
+            float py = Mathf.Abs(pos.y - startPos.y);
+            float px = Mathf.Abs(pos.x - startPos.x);
+            if (px > GestureLength * 5 && px > py * 2)
             {
                 rightSlide = false;
-                LeftSlide = false;
-                GetsureHorizontal(pos.x < startPos.x);
+                leftSlide = false;
+                GestureHorizontal(pos.x < startPos.x);
             }
             // dragLen is reset only after 0.5 s, so the button under the finger does not fire on
             // release after a drag.
@@ -162,21 +162,21 @@ public class GameBehaviour : MonoBehaviour
             dragLen += Vector2.Distance(pos, dragPos);
             dragPos = pos;
             rightSlide = false;
-            LeftSlide = false;
+            leftSlide = false;
         };
     }
     
     /// <summary>
     /// Swipes are ignored while the settings menu is open.
     /// </summary>
-    private void GetsureHorizontal(bool isRight)
+    private void GestureHorizontal(bool isRight)
     {
         if (menu.IsShow)
         {
             return;
         }
         rightSlide = isRight;
-        LeftSlide = !isRight;
+        leftSlide = !isRight;
     }
 
     private IEnumerator DelayAction(float delay, Action action)
@@ -190,7 +190,7 @@ public class GameBehaviour : MonoBehaviour
     private Vector2 dragPos;
     private float dragLen;
     private bool rightSlide;
-    private bool LeftSlide;
+    private bool leftSlide;
     /// <summary>
     /// Main turn loop. Game.inst.Progress records which stage of the month has been finished, and
     /// it is saved after each stage. A resumed game skips the stages already done: 0 decision, 1
@@ -326,7 +326,7 @@ public class GameBehaviour : MonoBehaviour
                         GameObject theWarBegin = null;
                         SoundManager.inst.PlayCinematicMusic("the_war");
                         theWarBegin = Instantiate(Resources.Load("screen_savers/Prefabs/war_with_rumbia_begin")) as GameObject;
-                        windowtitletext = L._("the_war_begin_title");
+                        windowTitleText = L._("the_war_begin_title");
                         win.ShowWindow("DrawTitledWindow", true);
                         yield return StartCoroutine(WaitForNext(5));
                         win.ShowWindow("DrawTheWarBegin", true);
@@ -337,7 +337,7 @@ public class GameBehaviour : MonoBehaviour
                         {
                             theWarBegin = Instantiate(Resources.Load("screen_savers/Prefabs/war_with_rumbia_win")) as GameObject;
                             SoundManager.inst.PlayCinematicMusic("fanfare");
-                            windowtitletext = L._("the_war_win_title");
+                            windowTitleText = L._("the_war_win_title");
                             win.ShowWindow("DrawTitledWindow", true);
                             yield return StartCoroutine(WaitForNext(5));
                             win.ShowWindow("DrawTheWarWin", true);
@@ -352,7 +352,7 @@ public class GameBehaviour : MonoBehaviour
                             theWarBegin = Instantiate(Resources.Load("screen_savers/Prefabs/war_with_rumbia_loose")) as GameObject;
 
                             SoundManager.inst.PlayCinematicMusic("funeral");
-                        windowtitletext = L._("the_war_defeat_title");
+                        windowTitleText = L._("the_war_defeat_title");
                             win.ShowWindow("DrawTitledWindow", true);
                             yield return StartCoroutine(WaitForNext(5));
                             win.ShowWindow("DrawTheWarDefeat", true);
@@ -450,8 +450,8 @@ public class GameBehaviour : MonoBehaviour
                     DalriVex.Center.SGStoreGameServices.UnlockAchievement("ACHIEVEMENT_ID_FSO_POWER", true);
                 }
 
-                currentnews = Game.inst.GetNews();
-                if (currentnews != null)
+                currentNews = Game.inst.GetNews();
+                if (currentNews != null)
                 {
                     win.SlideTo("DrawNews", false);
                     yield return StartCoroutine(WaitForNext());
@@ -501,7 +501,7 @@ public class GameBehaviour : MonoBehaviour
         showVideo = true;
         SoundManager.inst.PlayCinematicMusic("assassination");
         GameObject killerCome = Instantiate(Resources.Load("screen_savers/Prefabs/came_to_kill")) as GameObject;
-        windowtitletext = L._("killer_has_arrived_title");
+        windowTitleText = L._("killer_has_arrived_title");
         win.ShowWindow("DrawTitledWindow", true);
         yield return StartCoroutine(WaitForNext(5));
         Destroy(killerCome);
@@ -519,7 +519,7 @@ public class GameBehaviour : MonoBehaviour
         {
            
             DalriVex.Center.SGStoreGameServices.UnlockAchievement("ACHIEVEMENT_ID_KILLER_FAILED", true);
-            windowtitletext = L._("killer_fail_title");
+            windowTitleText = L._("killer_fail_title");
             win.ShowWindow("DrawTitledWindow", true);
             killerCome = Instantiate(Resources.Load("screen_savers/Prefabs/win_after_attempt")) as GameObject;
             yield return StartCoroutine(WaitForNext(5));
@@ -546,7 +546,7 @@ public class GameBehaviour : MonoBehaviour
         {
             SoundManager.inst.PlayCinematicMusic("revolution");
             revolutionBegin = Instantiate(Resources.Load("screen_savers/Prefabs/revolution_begin")) as GameObject;
-            windowtitletext = L._("revolution_started_title");
+            windowTitleText = L._("revolution_started_title");
             win.ShowWindow("DrawTitledWindow", true);
             yield return StartCoroutine(WaitForNext(5));
             Game.inst.Revolt.Progress = 1;
@@ -587,7 +587,7 @@ public class GameBehaviour : MonoBehaviour
                         SoundManager.inst.PlayCinematicMusic("escape_car");
                         goby = Instantiate(Resources.Load("screen_savers/Prefabs/go_by_car")) as GameObject;
                     }
-                    windowtitletext = L._("you_try_to_run");
+                    windowTitleText = L._("you_try_to_run");
                     win.ShowWindow("DrawTitledWindow", true);
                     yield return StartCoroutine(WaitForNext(5));
                     Destroy(goby);
@@ -645,7 +645,7 @@ public class GameBehaviour : MonoBehaviour
                 // which includes a resume at step 3.
                 if (Game.inst.Revolt.Progress >= 3)
                 {
-                    windowtitletext = L._("revolution_fight_title");
+                    windowTitleText = L._("revolution_fight_title");
                     win.ShowWindow("DrawTitledWindow", true);
                     yield return StartCoroutine(WaitForNext(5));
                     
@@ -670,7 +670,7 @@ public class GameBehaviour : MonoBehaviour
 
                         revolutionBegin = Instantiate(Resources.Load("screen_savers/Prefabs/win_after_revolution")) as GameObject;
                         
-                        windowtitletext = L._("revolution_fail_title");
+                        windowTitleText = L._("revolution_fail_title");
                         win.ShowWindow("DrawTitledWindow", true);
                         yield return StartCoroutine(WaitForNext(5));
                         win.ShowWindow("DrawrevolutionFail", true);
@@ -718,7 +718,7 @@ public class GameBehaviour : MonoBehaviour
     /// only after the result screen is dismissed, so a save made during the videos does not pay the
     /// credit twice.
     /// </summary>
-    private IEnumerator MoneyRequestCourutine(int id)
+    private IEnumerator MoneyRequestCoroutine(int id)
     {
         string name=string.Empty;
         if (id == 45)
@@ -744,7 +744,7 @@ public class GameBehaviour : MonoBehaviour
 
        
         int tt = Game.inst.CreditMoney;
-        windowtitletext = L._("request_money");
+        windowTitleText = L._("request_money");
         win.ShowWindow("DrawMoneyResult", true);
 
         GameObject moneyPerson;
@@ -769,7 +769,7 @@ public class GameBehaviour : MonoBehaviour
             // "#,0" with the en-US format whose group separator is a space. For example, 1500000
             // is shown as "1 500 000".
             creditMoney = tt.ToString("#,0", nfi);
-            windowtitletext = L._("recive_money_credit");
+            windowTitleText = L._("recive_money_credit");
             SoundManager.inst.PlayEffect("credit_accept");
             win.ShowWindow("DrawMoneyResult", true);
             moneyPerson = Instantiate(Resources.Load("screen_savers/Prefabs/" + name + "give")) as GameObject;
@@ -777,7 +777,7 @@ public class GameBehaviour : MonoBehaviour
         else
         {
             creditMoney = string.Empty;
-            windowtitletext = L._("credit_rejected");
+            windowTitleText = L._("credit_rejected");
             SoundManager.inst.PlayEffect("credit_reject");
             win.ShowWindow("DrawMoneyResult", true);
             moneyPerson = Instantiate(Resources.Load("screen_savers/Prefabs/" + name + "gone")) as GameObject;
@@ -962,9 +962,9 @@ public class GameBehaviour : MonoBehaviour
         GUIStyle st = new GUIStyle();
         st.active.background = Loader.GetTexture("flat_button_a");
 
-        // Clicks after a drag longer than GetsureLenght are ignored so that scrolling the list
+        // Clicks after a drag longer than GestureLength are ignored so that scrolling the list
         // does not trigger a button.
-        if (rightButton != null && dragLen < GetsureLenght && GUI.Button(GUILayoutUtility.GetLastRect(), string.Empty, st))
+        if (rightButton != null && dragLen < GestureLength && GUI.Button(GUILayoutUtility.GetLastRect(), string.Empty, st))
         {
             rightButton();
         }
@@ -977,7 +977,7 @@ public class GameBehaviour : MonoBehaviour
         larabic.fontSize = Mathf.RoundToInt(Screen.height * 0.025f);
         larabic.normal.textColor = Color.black;
         larabic.alignment = TextAnchor.MiddleLeft;
-        string MSG = currentnews.Description;
+        string MSG = currentNews.Description;
        
         GUI.DrawTexture(GUIPlus.ScreenRectFull, Loader.GetTexture("news_fon"), ScaleMode.ScaleAndCrop);
         float w = Screen.height * 0.5f;
@@ -990,7 +990,7 @@ public class GameBehaviour : MonoBehaviour
         // News is applied as an accepted decision before the loop moves on.
         Box(L._("news_close_button"), () =>
         {
-            Game.inst.ApplyDecision(currentnews, true);
+            Game.inst.ApplyDecision(currentNews, true);
             nextWindow = true;
         }, false);
         GUILayout.EndArea();
@@ -1209,7 +1209,7 @@ public class GameBehaviour : MonoBehaviour
         moneyStyle.fontSize = Mathf.RoundToInt(Screen.height * 0.1f);
         moneyStyle.stretchWidth = true;
         GUILayout.BeginArea(GUIPlus.ScreenRect);
-        GUILayout.Label(windowtitletext, "videoTitle");
+        GUILayout.Label(windowTitleText, "videoTitle");
         GUILayout.FlexibleSpace();
         GUILayout.Label(creditMoney, moneyStyle);
         GUILayout.Space(Screen.height*0.2f);
@@ -1236,7 +1236,7 @@ public class GameBehaviour : MonoBehaviour
         {
             nextText = L._("credit_rejected_reach");
         }
-        // Until the 5-second timer in MoneyRequestCourutine runs out, the space is kept empty so
+        // Until the 5-second timer in MoneyRequestCoroutine runs out, the space is kept empty so
         // the layout does not jump.
         if (showMoneyNextButton)
             Box(nextText, () =>
@@ -1253,7 +1253,7 @@ public class GameBehaviour : MonoBehaviour
     private void DrawTitledWindow(float slide)
     {
         GUILayout.BeginArea(GUIPlus.ScreenRect);
-        GUILayout.Label(windowtitletext, "videoTitle");
+        GUILayout.Label(windowTitleText, "videoTitle");
         GUILayout.FlexibleSpace();
         GUILayout.EndArea();
     }
@@ -1935,7 +1935,7 @@ public class GameBehaviour : MonoBehaviour
         {
             if (currentAdvice.Id == 45 || currentAdvice.Id == 46 || currentAdvice.Id == 47)
             {
-                StartCoroutine(MoneyRequestCourutine(currentAdvice.Id));
+                StartCoroutine(MoneyRequestCoroutine(currentAdvice.Id));
             }
             else
             {
@@ -2135,7 +2135,7 @@ public class GameBehaviour : MonoBehaviour
 
         GUIStyle st = new GUIStyle();
         st.active.background = Loader.GetTexture("flat_button_a");
-        if (dragLen < GetsureLenght &&  GUI.Button(GUILayoutUtility.GetLastRect(), string.Empty, st))
+        if (dragLen < GestureLength &&  GUI.Button(GUILayoutUtility.GetLastRect(), string.Empty, st))
         {
             button();
         }
@@ -2368,9 +2368,9 @@ public class GameBehaviour : MonoBehaviour
         }
         else
         {
-            if (LeftSlide && GUI.enabled)
+            if (leftSlide && GUI.enabled)
             {
-                LeftSlide = false;
+                leftSlide = false;
                 leftAction();
             }
             if (GUI.Button(leftPos, new GUIContent(L._("back"), Loader.GetTexture("arrow_backward")), "lowerLeft")&&slide == 1)
