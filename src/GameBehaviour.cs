@@ -94,20 +94,20 @@ public class GameBehaviour : MonoBehaviour
         win.Add("DrawRunSuccess", DrawRunSuccess, AnimationType.Transparent);
         win.Add("DrawRunFail", DrawRunFail, AnimationType.Transparent);
         win.Add("DrawSelectAlly", DrawSelectAlly, AnimationType.Transparent);
-        win.Add("DrawrevolutionSuccess", DrawrevolutionSuccess, AnimationType.Transparent);
-        win.Add("DrawrevolutionFail", DrawrevolutionFail, AnimationType.Transparent);
+        win.Add("DrawRevolutionSuccess", DrawRevolutionSuccess, AnimationType.Transparent);
+        win.Add("DrawRevolutionFail", DrawRevolutionFail, AnimationType.Transparent);
         win.Add("DrawMoneyResult", DrawMoneyResult, AnimationType.Transparent);
         win.Add("DrawRevolutionBegin", DrawRevolutionBegin, AnimationType.Transparent);
         win.Add("DrawKillerSuccess", DrawKillerSuccess, AnimationType.Transparent);
         win.Add("DrawKillerFail", DrawKillerFail, AnimationType.Transparent);
         win.Add("DrawDayScore", DrawDayScore, AnimationType.Transparent);
-        win.Add("DrawDecision", DrawDecision, DrawDecision2, AnimationType.Transparent, AnimationType.Transparent);
-        win.Add("DrawAdvice", DrawAdvice, DrawAdvice2, AnimationType.Transparent, AnimationType.Transparent);
-        win.Add("DrawFullInfo", DrawFullInfo, DrawFullInfo2, AnimationType.Transparent, AnimationType.Transparent);
-        win.Add("DrawActions", DrawActions, DrawActions2, AnimationType.Transparent, AnimationType.Transparent);
-        win.Add("DrawActionList", DrawActionList, DrawActionList2, AnimationType.Transparent, AnimationType.Transparent);
-        win.Add("DrawRequestFullInfo", DrawRequestFullInfo, DrawRequestFullInfo2, AnimationType.Transparent, AnimationType.Transparent);
-        win.Add("DrawRequestMoney", DrawRequestMoney, DrawRequestMoney2, AnimationType.Transparent, AnimationType.Transparent);
+        win.Add("DrawDecision", DrawDecision, DrawDecisionPanels, AnimationType.Transparent, AnimationType.Transparent);
+        win.Add("DrawAdvice", DrawAdvice, DrawAdvicePanels, AnimationType.Transparent, AnimationType.Transparent);
+        win.Add("DrawFullInfo", DrawFullInfo, DrawFullInfoPanels, AnimationType.Transparent, AnimationType.Transparent);
+        win.Add("DrawActions", DrawActions, DrawActionsPanels, AnimationType.Transparent, AnimationType.Transparent);
+        win.Add("DrawActionList", DrawActionList, DrawActionListPanels, AnimationType.Transparent, AnimationType.Transparent);
+        win.Add("DrawRequestFullInfo", DrawRequestFullInfo, DrawRequestFullInfoPanels, AnimationType.Transparent, AnimationType.Transparent);
+        win.Add("DrawRequestMoney", DrawRequestMoney, DrawRequestMoneyPanels, AnimationType.Transparent, AnimationType.Transparent);
         win.Add("DrawRateUs", DrawRateUs, AnimationType.Transparent);
         win.Add("DrawTheWarBegin", DrawTheWarBegin, AnimationType.Transparent);
         win.Add("DrawTheWarWin", DrawTheWarWin, AnimationType.Transparent);
@@ -658,7 +658,7 @@ public class GameBehaviour : MonoBehaviour
                         SoundManager.inst.PlayCinematicMusic("funeral");
                         DalriVex.Center.SGStoreGameServices.UnlockAchievement("ACHIEVEMENT_ID_REVOLUTION_SUCCESS", true);
 
-                        win.ShowWindow("DrawrevolutionSuccess", true);
+                        win.ShowWindow("DrawRevolutionSuccess", true);
                         yield return StartCoroutine(WaitForNext());
                         ShowEndGame(false);
                         yield return StartCoroutine(ShowHelp(10));
@@ -673,7 +673,7 @@ public class GameBehaviour : MonoBehaviour
                         windowTitleText = L._("revolution_fail_title");
                         win.ShowWindow("DrawTitledWindow", true);
                         yield return StartCoroutine(WaitForNext(5));
-                        win.ShowWindow("DrawrevolutionFail", true);
+                        win.ShowWindow("DrawRevolutionFail", true);
                         SoundManager.inst.StopCinematicMusic();
                         yield return StartCoroutine(WaitForNext());
                         // A beaten revolution is discarded, so the Revolt state is gone once this
@@ -1271,7 +1271,7 @@ public class GameBehaviour : MonoBehaviour
         GUILayout.EndArea();
     }
     
-	private void DrawrevolutionSuccess(float slide)
+	private void DrawRevolutionSuccess(float slide)
     {
         GUI.DrawTexture(GUIPlus.ScreenRectFull, Loader.GetTexture("dead_by_transport"), ScaleMode.ScaleAndCrop);
         GUILayout.BeginArea(GUIPlus.ScreenRect);
@@ -1284,7 +1284,7 @@ public class GameBehaviour : MonoBehaviour
         GUILayout.EndArea();
     }
 
-    private void DrawrevolutionFail(float slide)
+    private void DrawRevolutionFail(float slide)
     {
         GUILayout.BeginArea(GUIPlus.ScreenRect);
         GUILayout.Label(L._("revolution_fail_title"), "videoTitle");
@@ -1413,7 +1413,7 @@ public class GameBehaviour : MonoBehaviour
         GUIStyle c = new GUIStyle("center");
         c.fontSize = Mathf.RoundToInt(Screen.height * 0.04f);
         // A cost the player cannot afford blinks red. The same check locks the Apply button in
-        // DrawAdvice2.
+        // DrawAdvicePanels.
         if (currentAdvice.Money != 0)
         {
             if (currentAdvice.Money < 0)
@@ -1678,8 +1678,8 @@ public class GameBehaviour : MonoBehaviour
         float sz = Screen.height * 0.3f;
         GUI.DrawTexture(new Rect(0, Screen.height * 0.11f + Options.BannerHeight, Screen.width, sz), Loader.GetTexture("icons/frac_" + 4), ScaleMode.ScaleToFit);
         GUI.Label(new Rect(0, Screen.height * 0.11f + sz + Options.BannerHeight * 0.7f, Screen.width, sz * 0.5f), Fraction.GetName(4), "title");
-        // Mirrors the check in DrawRequestFullInfo2. The report needs PoliceOrderCost money and
-        // FSO loyalty of at least 4, so the text and the buttons must use the same conditions.
+        // Mirrors the check in DrawRequestFullInfoPanels. The report needs PoliceOrderCost money
+        // and FSO loyalty of at least 4, so the text and the buttons must use the same conditions.
         if (Game.inst.Money < Game.PoliceOrderCost)
         {
             GUI.Label(new Rect(0, (Screen.height * 0.11f) + sz * 1.5f + Options.BannerHeight * 0.5f, Screen.width, sz), L._("request_full_info_money"), "box");
@@ -1708,7 +1708,7 @@ public class GameBehaviour : MonoBehaviour
         GUILayout.EndArea();
     }
 
-    private void DrawRequestMoney2(float slide)
+    private void DrawRequestMoneyPanels(float slide)
     {
         TopPanel("title_get_money", slide);
         BottomPanel(slide,
@@ -1723,7 +1723,7 @@ public class GameBehaviour : MonoBehaviour
         false, true);
     }
 
-    private void DrawDecision2(float slide)
+    private void DrawDecisionPanels(float slide)
     {
         TopPanel("decision", slide);
         BottomPanel(slide, null,
@@ -1732,7 +1732,7 @@ public class GameBehaviour : MonoBehaviour
                 win.SlideTo("DrawAdvice", false);
             });
     }
-    private void DrawAdvice2(float slide)
+    private void DrawAdvicePanels(float slide)
     {
         // Apply is locked when the advice costs more money than the player has.
         bool finance = currentAdvice.Money < 0 && Game.inst.Money < (-1 * currentAdvice.Money);
@@ -1766,7 +1766,7 @@ public class GameBehaviour : MonoBehaviour
                 }, false, true, finance);
         }
     }
-    private void DrawFullInfo2(float slide)
+    private void DrawFullInfoPanels(float slide)
     {
         TopPanel("police_order", slide);
         BottomPanel(slide, null,()=>
@@ -1774,7 +1774,7 @@ public class GameBehaviour : MonoBehaviour
             nextWindow = true;
         });
     }
-    private void DrawActions2(float slide)
+    private void DrawActionsPanels(float slide)
     {
         TopPanel("president_actions", slide);
         BottomPanel(slide,null,
@@ -1783,7 +1783,7 @@ public class GameBehaviour : MonoBehaviour
                 nextWindow = true;
             });
     }
-    private void DrawActionList2(float slide)
+    private void DrawActionListPanels(float slide)
     {
         TopPanel("president_actions", slide);
         BottomPanel(slide,
@@ -1793,7 +1793,7 @@ public class GameBehaviour : MonoBehaviour
                 },
             null  );
     }
-    private void DrawRequestFullInfo2(float slide)
+    private void DrawRequestFullInfoPanels(float slide)
     {
         TopPanel("request_full_info", slide);
         
