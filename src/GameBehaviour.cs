@@ -743,7 +743,7 @@ public class GameBehaviour : MonoBehaviour
         showVideo = true;
 
        
-        int tt = Game.inst.CreditMoney;
+        int credit = Game.inst.CreditMoney;
         windowTitleText = L._("request_money");
         win.ShowWindow("DrawMoneyResult", true);
 
@@ -768,7 +768,7 @@ public class GameBehaviour : MonoBehaviour
         {
             // "#,0" with the en-US format whose group separator is a space. For example, 1500000
             // is shown as "1 500 000".
-            creditMoney = tt.ToString("#,0", nfi);
+            creditMoney = credit.ToString("#,0", nfi);
             windowTitleText = L._("recive_money_credit");
             SoundManager.inst.PlayEffect("credit_accept");
             win.ShowWindow("DrawMoneyResult", true);
@@ -797,7 +797,7 @@ public class GameBehaviour : MonoBehaviour
             }
         }
         Game.inst.CreditMoney = 0;
-        Game.inst.Money += tt;
+        Game.inst.Money += credit;
         Game.inst.Save();
         creditMoney = string.Empty;
         DestroyImmediate(moneyPerson);
@@ -972,18 +972,18 @@ public class GameBehaviour : MonoBehaviour
 
     private void DrawNews(float slide)
     {
-        GUIStyle larabic = new GUIStyle("title");
-        larabic.wordWrap = true;
-        larabic.fontSize = Mathf.RoundToInt(Screen.height * 0.025f);
-        larabic.normal.textColor = Color.black;
-        larabic.alignment = TextAnchor.MiddleLeft;
-        string MSG = currentNews.Description;
+        GUIStyle newsStyle = new GUIStyle("title");
+        newsStyle.wordWrap = true;
+        newsStyle.fontSize = Mathf.RoundToInt(Screen.height * 0.025f);
+        newsStyle.normal.textColor = Color.black;
+        newsStyle.alignment = TextAnchor.MiddleLeft;
+        string message = currentNews.Description;
        
         GUI.DrawTexture(GUIPlus.ScreenRectFull, Loader.GetTexture("news_fon"), ScaleMode.ScaleAndCrop);
         float w = Screen.height * 0.5f;
-        float h = larabic.CalcHeight(new GUIContent(MSG), w);
+        float h = newsStyle.CalcHeight(new GUIContent(message), w);
         float y = Screen.height * 0.3f;
-        GUI.Label(new Rect(Screen.width / 2 - (w / 2), y, w, h), MSG, larabic);
+        GUI.Label(new Rect(Screen.width / 2 - (w / 2), y, w, h), message, newsStyle);
         GUI.DrawTexture(new Rect(0, h - (Screen.height * 0.1f), Screen.width, Screen.height), Loader.GetTexture("news_text"), ScaleMode.ScaleAndCrop);
         GUILayout.BeginArea(GUIPlus.ScreenRect);
         GUILayout.FlexibleSpace();
@@ -1399,9 +1399,9 @@ public class GameBehaviour : MonoBehaviour
         float sz = Screen.height * 0.3f;
         // Only reached while currentAdvice is a Decision. A PoliticalAction here would make the
         // cast throw.
-        int autn = ((Decision)currentAdvice).Author;
-        GUI.DrawTexture(new Rect(0, Screen.height * 0.11f + Options.BannerHeight, Screen.width, sz), Loader.GetTexture("icons/frac_" + autn), ScaleMode.ScaleToFit);
-        GUI.Label(new Rect(0, Screen.height * 0.11f + sz + Options.BannerHeight*0.7f, Screen.width, sz * 0.5f), Fraction.GetName(autn), "title");
+        int author = ((Decision)currentAdvice).Author;
+        GUI.DrawTexture(new Rect(0, Screen.height * 0.11f + Options.BannerHeight, Screen.width, sz), Loader.GetTexture("icons/frac_" + author), ScaleMode.ScaleToFit);
+        GUI.Label(new Rect(0, Screen.height * 0.11f + sz + Options.BannerHeight*0.7f, Screen.width, sz * 0.5f), Fraction.GetName(author), "title");
         GUI.Label(new Rect(0, (Screen.height * 0.11f) + sz * 1.5f + Options.BannerHeight * 0.5f, Screen.width, sz), currentAdvice.Description, "box");
     }
 
@@ -1420,8 +1420,8 @@ public class GameBehaviour : MonoBehaviour
             {
                 if (Game.inst.Money < (-1 * currentAdvice.Money))
                 {
-                    float alph = 1 - Mathf.Sin(Time.timeSinceLevelLoad * 10);
-                    GUI.color = new Color(1, alph, alph, 1);
+                    float alpha = 1 - Mathf.Sin(Time.timeSinceLevelLoad * 10);
+                    GUI.color = new Color(1, alpha, alpha, 1);
                 }
                 GUILayout.Label(L._("advice_money_subtract", (currentAdvice.Money * -1).ToString("#,0", nfi)), c, imgSize);
                 GUI.color = Color.white;
@@ -1480,21 +1480,21 @@ public class GameBehaviour : MonoBehaviour
         moodStyle.alignment = TextAnchor.MiddleLeft;
         moodStyle.wordWrap = true;
         moodStyle.padding = new RectOffset(moodStyle.fontSize, moodStyle.fontSize, 0, 0); 
-        string mmsg = L._("all_cool");
+        string moodText = L._("all_cool");
         if (Game.inst.Moods.Status == MoodEnum.Revolution)
         {
-            mmsg = string.Format("{1} {0}", L._("revolution_planning"), Game.inst.Moods.GetNames());
+            moodText = string.Format("{1} {0}", L._("revolution_planning"), Game.inst.Moods.GetNames());
         }
         if (Game.inst.Moods.Status == MoodEnum.Assasination)
         {
-            mmsg = string.Format("{1} {0}", L._("killer_planning"), Game.inst.Moods.GetNames());
+            moodText = string.Format("{1} {0}", L._("killer_planning"), Game.inst.Moods.GetNames());
         }
         // The war warning is shown until the war has happened, since TheWarElapsed is then -2.
         if (Game.inst.TheWarElapsed != -2 && Game.inst.IsTheWarCanStart())
         {
-            mmsg +="\r\n" + L._("the_war_planning");
+            moodText +="\r\n" + L._("the_war_planning");
         }
-        GUILayout.Label(mmsg, moodStyle, GUILayout.ExpandHeight(true));
+        GUILayout.Label(moodText, moodStyle, GUILayout.ExpandHeight(true));
         
         GUILayout.EndVertical();
         GUILayout.Space(Screen.height * 0.01f);
@@ -2078,31 +2078,31 @@ public class GameBehaviour : MonoBehaviour
         Progress(GUILayoutUtility.GetRect(w * 0.3f, h), loyal, true, new Color(0.2f,0.9f,0.2f));
         Line(2, h);
         Rect t = GUILayoutUtility.GetRect(new GUIContent(Fraction.GetName(frac)), "center", GUILayout.Height(h), GUILayout.Width(w * 0.4f));
-        Texture2D mimgg = null;
+        Texture2D moodIcon = null;
         if (Game.inst.Moods.IsContain(frac))
         {
            
             if (Game.inst.Moods.Status == MoodEnum.Assasination)
             {
-                mimgg = Loader.GetTexture("report_skull");
+                moodIcon = Loader.GetTexture("report_skull");
             }
             if (Game.inst.Moods.Status == MoodEnum.Revolution)
             {
-                mimgg = Loader.GetTexture("report_fist");
+                moodIcon = Loader.GetTexture("report_fist");
             }
         }
 
         // The war icon overrides any mood icon on the Rumbia row.
         if(frac == FractionEnum.Rumbia && Game.inst.TheWarElapsed != -2 && Game.inst.IsTheWarCanStart())
         {
-            mimgg = Loader.GetTexture("report_war");
+            moodIcon = Loader.GetTexture("report_war");
         }
         GUIStyle cs = new GUIStyle("center");
         cs.fontSize =Mathf.RoundToInt(Screen.height * 0.025f);
         GUI.Label(t, Fraction.GetName(frac),cs);
-        if (mimgg != null)
+        if (moodIcon != null)
         {
-            GUI.Label(t, mimgg, "right");
+            GUI.Label(t, moodIcon, "right");
         }
         Line(2, h);
         Progress(GUILayoutUtility.GetRect(w*0.3f, h), power, false, new Color(1,0.8f,0.0f));
@@ -2261,11 +2261,11 @@ public class GameBehaviour : MonoBehaviour
     {
         float sz = Screen.height * 0.1f;
         float left = sz * 2;
-        GUIStyle la = new GUIStyle("title");
-        la.alignment = TextAnchor.MiddleCenter;
-        GUIStyle la2 = new GUIStyle("title");
-        la2.normal.textColor = new Color(0.4f, 0.4f, 0.4f);
-        la2.alignment = TextAnchor.MiddleLeft;
+        GUIStyle captionStyle = new GUIStyle("title");
+        captionStyle.alignment = TextAnchor.MiddleCenter;
+        GUIStyle monthStyle = new GUIStyle("title");
+        monthStyle.normal.textColor = new Color(0.4f, 0.4f, 0.4f);
+        monthStyle.alignment = TextAnchor.MiddleLeft;
         GUI.BeginGroup(new Rect(0, -Screen.height * (1 - slide) * 0.3f + Options.BannerHeight - sz, Screen.width, Screen.height));
         GUI.DrawTexture(new Rect(0, 0, left, sz * 2), Loader.GetTexture("upper_gradient_left"));
         GUI.DrawTexture(new Rect(left, 0, Screen.width - left, sz * 2), Loader.GetTexture("upper_text_fon"));
@@ -2273,8 +2273,8 @@ public class GameBehaviour : MonoBehaviour
 
         GUI.DrawTexture(new Rect(0, 0, Screen.width, sz), Loader.GetTexture("banner_place"));
         GUI.DrawTexture(new Rect(0, sz, sz, sz), Loader.GetTexture("month_icon"));
-        GUI.Label(new Rect(sz, sz, sz, sz), Game.inst.MonthCount.ToString(), la2);
-        GUI.Label(new Rect(left, sz * 0.9f, Screen.width - left * 2, sz), L._(caption), la);
+        GUI.Label(new Rect(sz, sz, sz, sz), Game.inst.MonthCount.ToString(), monthStyle);
+        GUI.Label(new Rect(left, sz * 0.9f, Screen.width - left * 2, sz), L._(caption), captionStyle);
         float h = sz * 0.8f;
         if (GUI.Button(new Rect(Screen.width - h, sz, h, h), string.Empty, "settings"))
         {
@@ -2290,17 +2290,17 @@ public class GameBehaviour : MonoBehaviour
     private void BottomPanel(float slide, Action leftAction, Action rightAction,bool isRejectButton = false, bool isApplyButton = false, bool isLockApply = false)
     {
         float bottomHeight = Screen.height * 0.1f;
-        GUIStyle right = new GUIStyle("right");
-        right.normal.textColor = new Color32(255, 192, 0, 255);
-        GUIStyle right2 = new GUIStyle("right");
-        right2.normal.textColor = new Color32(255, 102, 0, 255);
-        GUIStyle right3 =new GUIStyle("right");
+        GUIStyle moneyStyle = new GUIStyle("right");
+        moneyStyle.normal.textColor = new Color32(255, 192, 0, 255);
+        GUIStyle recurringStyle = new GUIStyle("right");
+        recurringStyle.normal.textColor = new Color32(255, 102, 0, 255);
+        GUIStyle labelStyle =new GUIStyle("right");
         
-        float calc1 = right3.CalcSize(new GUIContent(L._("current_money_c"))).x;
-        float calc2 = right3.CalcSize(new GUIContent(L._("current_money_recurr_c"))).x;
+        float calc1 = labelStyle.CalcSize(new GUIContent(L._("current_money_c"))).x;
+        float calc2 = labelStyle.CalcSize(new GUIContent(L._("current_money_recurr_c"))).x;
         float wleft = Mathf.Max(calc1, calc2);
-        calc1 = right.CalcSize(new GUIContent(Game.inst.Money.ToString("#,0",nfi))).x;
-        calc2 = right2.CalcSize(new GUIContent(Game.inst.MoneyRecurring.ToString("#,0", nfi))).x;
+        calc1 = moneyStyle.CalcSize(new GUIContent(Game.inst.Money.ToString("#,0",nfi))).x;
+        calc2 = recurringStyle.CalcSize(new GUIContent(Game.inst.MoneyRecurring.ToString("#,0", nfi))).x;
         float wcenter = Mathf.Max(calc1, calc2) * 1.1f;
         float cw = wleft + wcenter;
         float l = (Screen.width-cw)/2;
@@ -2313,10 +2313,10 @@ public class GameBehaviour : MonoBehaviour
         DrawTexture(rightPos, "lower_right_button");
         float wDelim = bottomHeight * 0.2f;
         float hDelim = bottomHeight * 0.4f;
-        GUI.Label(new Rect(centerPos.x, wDelim, wleft, hDelim), L._("current_money_c"), right3);
-        GUI.Label(new Rect(centerPos.x, wDelim*0.8f+ hDelim, wleft, hDelim), L._("current_money_recurr_c"), right3);
-        GUI.Label(new Rect(centerPos.x + wleft, wDelim, wcenter, hDelim), Game.inst.Money.ToString("#,0", nfi), right);
-        GUI.Label(new Rect(centerPos.x  + wleft, wDelim*0.8f+ hDelim, wcenter, hDelim), Game.inst.MoneyRecurring.ToString("#,0", nfi), right2);
+        GUI.Label(new Rect(centerPos.x, wDelim, wleft, hDelim), L._("current_money_c"), labelStyle);
+        GUI.Label(new Rect(centerPos.x, wDelim*0.8f+ hDelim, wleft, hDelim), L._("current_money_recurr_c"), labelStyle);
+        GUI.Label(new Rect(centerPos.x + wleft, wDelim, wcenter, hDelim), Game.inst.Money.ToString("#,0", nfi), moneyStyle);
+        GUI.Label(new Rect(centerPos.x  + wleft, wDelim*0.8f+ hDelim, wcenter, hDelim), Game.inst.MoneyRecurring.ToString("#,0", nfi), recurringStyle);
 
         // Locks the buttons while a help page is open. GUI is restored to enabled at the end of
         // this method.
