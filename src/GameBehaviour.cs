@@ -700,8 +700,8 @@ public class GameBehaviour : MonoBehaviour
         float elapsed = wait;
         while (!nextWindow)
         {
-            yield return new WaitForSeconds(0.02f);
-            elapsed -= 0.02f;
+            yield return new WaitForSeconds(Options.FixedDeltaTime);
+            elapsed -= Options.FixedDeltaTime;
             if (wait > 0 && elapsed < 0)
             {
                 nextWindow = true;
@@ -755,8 +755,8 @@ public class GameBehaviour : MonoBehaviour
         float elapsed = 5;
         while (!passMoneyVideo)
         {
-            yield return new WaitForSeconds(0.02f);
-            elapsed -= 0.02f;
+            yield return new WaitForSeconds(Options.FixedDeltaTime);
+            elapsed -= Options.FixedDeltaTime;
             if (elapsed < 0)
             {
                 passMoneyVideo = true;
@@ -789,8 +789,8 @@ public class GameBehaviour : MonoBehaviour
         elapsed = 5;
         while (!passMoneyVideo)
         {
-            yield return new WaitForSeconds(0.02f);
-            elapsed -= 0.02f;
+            yield return new WaitForSeconds(Options.FixedDeltaTime);
+            elapsed -= Options.FixedDeltaTime;
             if (elapsed < 0)
             {
                 showMoneyNextButton = true;
@@ -865,7 +865,7 @@ public class GameBehaviour : MonoBehaviour
         {
             GUIStyle s = new GUIStyle("center");
             s.fontSize = Mathf.RoundToInt(Screen.height * 0.1f);
-            GUI.DrawTexture(new Rect(GUIPlus.ScreenRectFull), Loader.GetTexture("loading"), ScaleMode.ScaleAndCrop);
+            GUI.DrawTexture(GUIPlus.ScreenRectFull, Loader.GetTexture("loading"), ScaleMode.ScaleAndCrop);
 
             
             float w = Screen.height * 0.7f;
@@ -881,7 +881,7 @@ public class GameBehaviour : MonoBehaviour
             GUIStyle tipStyle = new GUIStyle("center");
             tipStyle.wordWrap = true;
             tipStyle.fontSize = Mathf.RoundToInt(Screen.height * 0.04f);
-            GUI.Label(new Rect(new Rect(Screen.width * 0.1f, Screen.height * 0.7f, Screen.width * 0.8f, Screen.height * 0.3f)), L._("tip_of_day_" + tipId), tipStyle);
+            GUI.Label(new Rect(Screen.width * 0.1f, Screen.height * 0.7f, Screen.width * 0.8f, Screen.height * 0.3f), L._("tip_of_day_" + tipId), tipStyle);
             return;
         }
         if (showVideo)
@@ -895,11 +895,11 @@ public class GameBehaviour : MonoBehaviour
         }
         else if(win.CurrentWindow == "DrawDecision"|| win.CurrentWindow == "DrawActions" || win.CurrentWindow == "DrawAdvice")
         {
-            GUI.DrawTexture(new Rect(GUIPlus.ScreenRectFull), Loader.GetTexture("audience"), ScaleMode.ScaleAndCrop);
+            GUI.DrawTexture(GUIPlus.ScreenRectFull, Loader.GetTexture("audience"), ScaleMode.ScaleAndCrop);
         }
         else
         {
-            GUI.DrawTexture(new Rect(GUIPlus.ScreenRectFull), Loader.GetTexture("bg_1"), ScaleMode.ScaleAndCrop);
+            GUI.DrawTexture(GUIPlus.ScreenRectFull, Loader.GetTexture("bg_1"), ScaleMode.ScaleAndCrop);
         }
         // Disables the window controls while the menu or a help page is up. HelpWindow turns GUI
         // back on for itself.
@@ -1055,23 +1055,23 @@ public class GameBehaviour : MonoBehaviour
 
         GUILayout.EndHorizontal();
 
-        GUIStyle newStyle = new GUIStyle("title");
-        newStyle.alignment = TextAnchor.MiddleCenter;
-        newStyle.stretchWidth = true;
-        newStyle.normal.textColor = new Color(0.7f, 0f, 0f);
+        GUIStyle scoreTextStyle = new GUIStyle("title");
+        scoreTextStyle.alignment = TextAnchor.MiddleCenter;
+        scoreTextStyle.stretchWidth = true;
+        scoreTextStyle.normal.textColor = new Color(0.7f, 0f, 0f);
 
-        GUIStyle newStyle2 = new GUIStyle(newStyle);
-        newStyle2.fontSize = (int)(Screen.height * 0.1f);
+        GUIStyle scoreStyle = new GUIStyle(scoreTextStyle);
+        scoreStyle.fontSize = (int)(Screen.height * 0.1f);
         GUILayout.BeginHorizontal(string.Empty, "whitebutton");
-        GUILayout.Label(L._("current_score"),  newStyle, GUILayout.Height(Screen.height * 0.15f));
-        GUILayout.Label(Game.inst.TotalScore.ToString(),  newStyle2, GUILayout.Height(Screen.height * 0.15f));
+        GUILayout.Label(L._("current_score"),  scoreTextStyle, GUILayout.Height(Screen.height * 0.15f));
+        GUILayout.Label(Game.inst.TotalScore.ToString(),  scoreStyle, GUILayout.Height(Screen.height * 0.15f));
         if (Game.inst.PrevScore >= Game.inst.TotalScore)
         {
-            GUILayout.Label(L._("prev_score", Game.inst.PrevScore), newStyle, GUILayout.Height(Screen.height * 0.15f));
+            GUILayout.Label(L._("prev_score", Game.inst.PrevScore), scoreTextStyle, GUILayout.Height(Screen.height * 0.15f));
         }
         else
         {
-            GUILayout.Label(L._("new_record_score"), newStyle, GUILayout.Height(Screen.height * 0.15f));
+            GUILayout.Label(L._("new_record_score"), scoreTextStyle, GUILayout.Height(Screen.height * 0.15f));
         }
 
         GUILayout.EndHorizontal();
@@ -1323,8 +1323,6 @@ public class GameBehaviour : MonoBehaviour
         GUILayout.Label(L._("killer_success_title"), "videoTitle");
         GUILayout.FlexibleSpace();
         GUILayout.EndArea();
-        GUIStyle newStyle = new GUIStyle("title");
-        newStyle.normal.textColor = new Color(0.7f, 0f, 0f);
         float btnHeight = (Screen.height * 0.1f);
         GUILayout.BeginArea(new Rect(0, Screen.height - btnHeight, Screen.width, btnHeight));
         Box(L._("killer_success_message"), () =>
@@ -1339,8 +1337,6 @@ public class GameBehaviour : MonoBehaviour
         GUILayout.Label(L._("killer_fail_title"), "videoTitle");
         GUILayout.FlexibleSpace();
         GUILayout.EndArea();
-        GUIStyle newStyle = new GUIStyle("title");
-        newStyle.normal.textColor = new Color(0.7f, 0f, 0f);
         float btnHeight = (Screen.height * 0.1f);
         GUILayout.BeginArea(new Rect(0, Screen.height - btnHeight, Screen.width, btnHeight));
         Box(L._("killer_fail_message"), () =>
@@ -1676,8 +1672,8 @@ public class GameBehaviour : MonoBehaviour
     private void DrawRequestFullInfo(float slide)
     {
         float sz = Screen.height * 0.3f;
-        GUI.DrawTexture(new Rect(0, Screen.height * 0.11f + Options.BannerHeight, Screen.width, sz), Loader.GetTexture("icons/frac_" + 4), ScaleMode.ScaleToFit);
-        GUI.Label(new Rect(0, Screen.height * 0.11f + sz + Options.BannerHeight * 0.7f, Screen.width, sz * 0.5f), Fraction.GetName(4), "title");
+        GUI.DrawTexture(new Rect(0, Screen.height * 0.11f + Options.BannerHeight, Screen.width, sz), Loader.GetTexture("icons/frac_" + (int)FractionEnum.FSO), ScaleMode.ScaleToFit);
+        GUI.Label(new Rect(0, Screen.height * 0.11f + sz + Options.BannerHeight * 0.7f, Screen.width, sz * 0.5f), Fraction.GetName(FractionEnum.FSO), "title");
         // Mirrors the check in DrawRequestFullInfoPanels. The report needs PoliceOrderCost money
         // and FSO loyalty of at least 4, so the text and the buttons must use the same conditions.
         if (Game.inst.Money < Game.PoliceOrderCost)
@@ -1877,8 +1873,6 @@ public class GameBehaviour : MonoBehaviour
         GUILayout.Label(L._("the_war_begin_title"), "videoTitle");
         GUILayout.FlexibleSpace();
         GUILayout.EndArea();
-        GUIStyle newStyle = new GUIStyle("title");
-        newStyle.normal.textColor = new Color(0.7f, 0f, 0f);
         float btnHeight = (Screen.height * 0.1f);
         GUILayout.BeginArea(new Rect(0, Screen.height - btnHeight, Screen.width, btnHeight));
         Box(L._("the_war_begin_message"), () =>
@@ -1893,8 +1887,6 @@ public class GameBehaviour : MonoBehaviour
         GUILayout.Label(L._("the_war_win_title"), "videoTitle");
         GUILayout.FlexibleSpace();
         GUILayout.EndArea();
-        GUIStyle newStyle = new GUIStyle("title");
-        newStyle.normal.textColor = new Color(0.7f, 0f, 0f);
         float btnHeight = (Screen.height * 0.1f);
         GUILayout.BeginArea(new Rect(0, Screen.height - btnHeight, Screen.width, btnHeight));
         Box(L._("the_war_win_message"), () =>
@@ -1909,8 +1901,6 @@ public class GameBehaviour : MonoBehaviour
         GUILayout.Label(L._("the_war_defeat_title"), "videoTitle");
         GUILayout.FlexibleSpace();
         GUILayout.EndArea();
-        GUIStyle newStyle = new GUIStyle("title");
-        newStyle.normal.textColor = new Color(0.7f, 0f, 0f);
         float btnHeight = (Screen.height * 0.1f);
         GUILayout.BeginArea(new Rect(0, Screen.height - btnHeight, Screen.width, btnHeight));
         Box(L._("the_war_defeat_message"), () =>

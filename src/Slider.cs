@@ -58,12 +58,12 @@ public class Slider
 	{
 		if(Show)
 		{
-			value += 0.02f * speed;
+			value += Options.FixedDeltaTime * speed;
 			if(value > 1) value = 1;
 		}
 		else
 		{
-			value -= 0.02f * speed;
+			value -= Options.FixedDeltaTime * speed;
 			if(value < 0) value = 0;
 		}
 	}
