@@ -229,22 +229,22 @@ public class Game
 		doc.LoadXml(text.text);
 		
 		XmlNode root = doc["root"];
-		foreach (XmlNode dec in root.ChildNodes)
+		foreach (XmlNode node in root.ChildNodes)
 		{
-			Decision decVM = new Decision();
-			decVM.Addon = ReadField(dec.Attributes["addon"]);
-			if (decVM.Addon != 0)
+			Decision decision = new Decision();
+			decision.Addon = ReadField(node.Attributes["addon"]);
+			if (decision.Addon != 0)
 			{
 				// The addon attribute is one-based: an addon with Id 0 is matched by addon="1",
 				// and 0 means the entry belongs to the base game.
-				if (!Addons.Select(o => o.Id + 1).Contains(decVM.Addon))
+				if (!Addons.Select(o => o.Id + 1).Contains(decision.Addon))
 				{
 					continue;
 				}
 			}
 			// remove_addon hides an entry while the given addon (same one-based numbering) is
 			// active.
-			int removeAddon = ReadField(dec.Attributes["remove_addon"]);
+			int removeAddon = ReadField(node.Attributes["remove_addon"]);
 			if (removeAddon > 0)
 			{
 				if (Addons.Select(o => o.Id + 1).Contains(removeAddon))
@@ -254,37 +254,37 @@ public class Game
 			}
 			// The id attribute is required. Int32.Parse throws if it is absent or not a number,
 			// which aborts the whole load.
-			decVM.Id = Int32.Parse(dec.Attributes["id"].Value);
+			decision.Id = Int32.Parse(node.Attributes["id"].Value);
 			
-			decVM.Author = ReadField(dec["fraction"]);
-			decVM.Money = ReadField(dec["money"]);
-			decVM.MoneyRecurring = ReadField(dec["money_recurring"]);
+			decision.Author = ReadField(node["fraction"]);
+			decision.Money = ReadField(node["money"]);
+			decision.MoneyRecurring = ReadField(node["money_recurring"]);
 			
-			decVM.Powers = new ListPlus<FractionValue>();
-			if (dec["powers"] != null)
+			decision.Powers = new ListPlus<FractionValue>();
+			if (node["powers"] != null)
 			{
-				foreach (XmlNode power in dec["powers"].ChildNodes)
+				foreach (XmlNode power in node["powers"].ChildNodes)
 				{
 					FractionEnum frac = (FractionEnum)(Int32.Parse(power.Attributes["id"].Value));
 					int value = 0;
 					Int32.TryParse(power.InnerText, out value);
-					decVM.Powers.Add(new FractionValue(frac, value));
+					decision.Powers.Add(new FractionValue(frac, value));
 				}
 			}
 			
-			decVM.Loyalty = new ListPlus<FractionValue>();
-			if (dec["loyalty"] != null)
+			decision.Loyalty = new ListPlus<FractionValue>();
+			if (node["loyalty"] != null)
 			{
-				foreach (XmlNode power in dec["loyalty"].ChildNodes)
+				foreach (XmlNode loyalty in node["loyalty"].ChildNodes)
 				{
-					FractionEnum frac = (FractionEnum)(Int32.Parse(power.Attributes["id"].Value));
+					FractionEnum frac = (FractionEnum)(Int32.Parse(loyalty.Attributes["id"].Value));
 					int value = 0;
-					Int32.TryParse(power.InnerText, out value);
-					decVM.Loyalty.Add(new FractionValue(frac, value));
+					Int32.TryParse(loyalty.InnerText, out value);
+					decision.Loyalty.Add(new FractionValue(frac, value));
 				}
 			}
 			
-			decisions.Add(decVM);
+			decisions.Add(decision);
 		}
 	}
 	
@@ -298,58 +298,58 @@ public class Game
 		doc.LoadXml(text.text);
 		XmlNode root = doc["root"];
 		
-		foreach (XmlNode dec in root.ChildNodes)
+		foreach (XmlNode node in root.ChildNodes)
 		{
-			PoliticalAction decVM = new PoliticalAction();
-			decVM.Id = Int32.Parse(dec.Attributes["id"].Value);
-			decVM.Addon = ReadField(dec.Attributes["addon"]);
-			if (decVM.Addon != 0)
+			PoliticalAction action = new PoliticalAction();
+			action.Id = Int32.Parse(node.Attributes["id"].Value);
+			action.Addon = ReadField(node.Attributes["addon"]);
+			if (action.Addon != 0)
 			{
-				if (!Addons.Select(o => o.Id + 1).Contains(decVM.Addon))
+				if (!Addons.Select(o => o.Id + 1).Contains(action.Addon))
 				{
 					continue;
 				}
 			}
-			int removeAddon = ReadField(dec.Attributes["remove_addon"]);
+			int removeAddon = ReadField(node.Attributes["remove_addon"]);
 			// ContainAddon takes the zero-based Id, hence the -1. This is the same test the other
 			// loaders write inline.
 			if (removeAddon > 0 && ContainAddon(removeAddon - 1))
 			{
-				UnityEngine.Debug.Log("pass action " + decVM.Id);
+				UnityEngine.Debug.Log("pass action " + action.Id);
 				continue;
 			}
-			decVM.SingleUse = ReadField(dec.Attributes["single_use"]) == 1;
-			decVM.GroupId = ReadField(dec.Attributes["group_id"]);
+			action.SingleUse = ReadField(node.Attributes["single_use"]) == 1;
+			action.GroupId = ReadField(node.Attributes["group_id"]);
 			
-			decVM.Money = ReadField(dec["money"]);
-			decVM.MoneyRecurring = ReadField(dec["money_recurring"]);
-			decVM.TargetFraction = (FractionEnum)ReadField(dec["fraction"]);
+			action.Money = ReadField(node["money"]);
+			action.MoneyRecurring = ReadField(node["money_recurring"]);
+			action.TargetFraction = (FractionEnum)ReadField(node["fraction"]);
 			
-			decVM.Powers = new ListPlus<FractionValue>();
-			if (dec["powers"] != null)
+			action.Powers = new ListPlus<FractionValue>();
+			if (node["powers"] != null)
 			{
-				foreach (XmlNode power in dec["powers"].ChildNodes)
+				foreach (XmlNode power in node["powers"].ChildNodes)
 				{
 					FractionEnum frac = (FractionEnum)(Int32.Parse(power.Attributes["id"].Value));
 					int value = 0;
 					Int32.TryParse(power.InnerText, out value);
-					decVM.Powers.Add(new FractionValue(frac, value));
+					action.Powers.Add(new FractionValue(frac, value));
 				}
 			}
 			
-			decVM.Loyalty = new ListPlus<FractionValue>();
-			if (dec["loyalty"] != null)
+			action.Loyalty = new ListPlus<FractionValue>();
+			if (node["loyalty"] != null)
 			{
-				foreach (XmlNode power in dec["loyalty"].ChildNodes)
+				foreach (XmlNode loyalty in node["loyalty"].ChildNodes)
 				{
-					FractionEnum frac = (FractionEnum)(Int32.Parse(power.Attributes["id"].Value));
+					FractionEnum frac = (FractionEnum)(Int32.Parse(loyalty.Attributes["id"].Value));
 					int value = 0;
-					Int32.TryParse(power.InnerText, out value);
-					decVM.Loyalty.Add(new FractionValue(frac, value));
+					Int32.TryParse(loyalty.InnerText, out value);
+					action.Loyalty.Add(new FractionValue(frac, value));
 				}
 			}
 			
-			actions.Add(decVM);
+			actions.Add(action);
 		}
 	}
 	
@@ -363,18 +363,18 @@ public class Game
 		doc.LoadXml(text.text);
 		XmlNode root = doc["root"];
 		
-		foreach (XmlNode dec in root.ChildNodes)
+		foreach (XmlNode node in root.ChildNodes)
 		{
-			News decVM = new News();
-			decVM.Addon = ReadField(dec.Attributes["addon"]);
-			if (decVM.Addon != 0)
+			News news = new News();
+			news.Addon = ReadField(node.Attributes["addon"]);
+			if (news.Addon != 0)
 			{
-				if (!Addons.Select(o => o.Id + 1).Contains(decVM.Addon))
+				if (!Addons.Select(o => o.Id + 1).Contains(news.Addon))
 				{
 					continue;
 				}
 			}
-			int removeAddon = ReadField(dec.Attributes["remove_addon"]);
+			int removeAddon = ReadField(node.Attributes["remove_addon"]);
 			if (removeAddon > 0)
 			{
 				if (Addons.Select(o => o.Id + 1).Contains(removeAddon))
@@ -382,33 +382,33 @@ public class Game
 					continue;
 				}
 			}
-			decVM.Id = Int32.Parse(dec.Attributes["id"].Value);
+			news.Id = Int32.Parse(node.Attributes["id"].Value);
 			
-			decVM.Powers = new ListPlus<FractionValue>();
-			if (dec["powers"] != null)
+			news.Powers = new ListPlus<FractionValue>();
+			if (node["powers"] != null)
 			{
-				foreach (XmlNode power in dec["powers"].ChildNodes)
+				foreach (XmlNode power in node["powers"].ChildNodes)
 				{
 					FractionEnum frac = (FractionEnum)(Int32.Parse(power.Attributes["id"].Value));
 					int value = 0;
 					Int32.TryParse(power.InnerText, out value);
-					decVM.Powers.Add(new FractionValue(frac, value));
+					news.Powers.Add(new FractionValue(frac, value));
 				}
 			}
 			
-			decVM.Loyalty = new ListPlus<FractionValue>();
-			if (dec["loyalty"] != null)
+			news.Loyalty = new ListPlus<FractionValue>();
+			if (node["loyalty"] != null)
 			{
-				foreach (XmlNode power in dec["loyalty"].ChildNodes)
+				foreach (XmlNode loyalty in node["loyalty"].ChildNodes)
 				{
-					FractionEnum frac = (FractionEnum)(Int32.Parse(power.Attributes["id"].Value));
+					FractionEnum frac = (FractionEnum)(Int32.Parse(loyalty.Attributes["id"].Value));
 					int value = 0;
-					Int32.TryParse(power.InnerText, out value);
-					decVM.Loyalty.Add(new FractionValue(frac, value));
+					Int32.TryParse(loyalty.InnerText, out value);
+					news.Loyalty.Add(new FractionValue(frac, value));
 				}
 			}
 			
-			newslist.Add(decVM);
+			newslist.Add(news);
 		}
 	}
 	
@@ -496,7 +496,7 @@ public class Game
 		bonus += aliveBonus;
 		
 		// Every 100000 in the bank is worth 15 points, e.g. 300000 gives 45.
-		int bankMoneyValue = Mathf.RoundToInt((float)MoneyInBank / 100000f * 15);
+		int bankMoneyValue = Mathf.RoundToInt(MoneyInBank / 100000f * 15);
 		bonus += bankMoneyValue;
 		
 			
@@ -819,9 +819,9 @@ public class Game
 		Save();
 	}
 	
-	public void RevolutionWinDecision(bool killall)
+	public void RevolutionWinDecision(bool killAll)
 	{
-		if (killall)
+		if (killAll)
 		{
 			foreach (var item in Revolt.Members)
 			{
@@ -1034,16 +1034,16 @@ public class Game
 		DisableRepeatingActions(FractionEnum.Worker);
 		
 		IOrderedEnumerable<PoliticalAction> temp;
-		IEnumerable<PoliticalAction> takedList;
+		IEnumerable<PoliticalAction> hiddenActions;
 		
 		temp = actions.Where(o => o.SingleUse && !o.AlreadyInUse && o.GroupId == 1).OrderBy(o => UnityEngine.Random.value);
 		// Half, rounded down, of the unused single-use reforms are hidden each month, e.g. 2 of 5.
-		takedList = temp.Take(temp.Count() / 2);
-		foreach (var item in takedList)
+		hiddenActions = temp.Take(temp.Count() / 2);
+		foreach (var item in hiddenActions)
 		{
 			item.CurrentlyDisabled = true;
 		}
-		Debug.Log(string.Format("reforms disabled {0}", takedList.Count()));
+		Debug.Log(string.Format("reforms disabled {0}", hiddenActions.Count()));
 		
 		ListPlus<PoliticalAction> tempList = new ListPlus<PoliticalAction>();
 		tempList.AddValues(actions.Where(o => !o.SingleUse && o.GroupId == 1).OrderBy(o => UnityEngine.Random.value));
@@ -1060,13 +1060,13 @@ public class Game
 	{
 		var temp = actions.Where(o => o.SingleUse && !o.AlreadyInUse && o.GroupId == 0 && o.TargetFraction == frac).OrderBy(o => UnityEngine.Random.value);
 		// Per fraction, half (rounded down) of its unused single-use actions are hidden.
-		IEnumerable<PoliticalAction> takedList = temp.Take(temp.Count() / 2);
+		IEnumerable<PoliticalAction> hiddenActions = temp.Take(temp.Count() / 2);
 		
-		foreach (var item in takedList)
+		foreach (var item in hiddenActions)
 		{
 			item.CurrentlyDisabled = true;
 		}
-		Debug.Log(string.Format("{0} actions disabled {1}", frac, takedList.Count()));
+		Debug.Log(string.Format("{0} actions disabled {1}", frac, hiddenActions.Count()));
 	}
 	
 	private void DisableRepeatingActions(FractionEnum frac)
