@@ -132,22 +132,22 @@ public class MainMenu: MonoBehaviour{
         var titleStyle = new GUIStyle("center");
         titleStyle.fontSize = Mathf.RoundToInt(UnityEngine.Screen.height * 0.1f);
 
-        // Despite the names, headHeight is the width of the middle header piece (1.1 x screen
-        // height) and headWidth its height. blockWidth fills each side: on a 1920x1080 screen this
-        // is 1188 wide, leaving 366 on each side, and the header is 194 tall.
-        float headHeight = Mathf.Round(UnityEngine.Screen.height * 1.1f);
-        float headWidth = Mathf.Round(UnityEngine.Screen.height * 0.18f);
-        float blockWidth = Mathf.Round(UnityEngine.Screen.width/2 - headHeight/2);
+        // headWidth is the width of the middle header piece (1.1 x screen height). blockWidth
+        // fills each side: on a 1920x1080 screen this is 1188 wide, leaving 366 on each side, and
+        // the header is 194 tall.
+        float headWidth = Mathf.Round(UnityEngine.Screen.height * 1.1f);
+        float headHeight = Mathf.Round(UnityEngine.Screen.height * 0.18f);
+        float blockWidth = Mathf.Round(UnityEngine.Screen.width/2 - headWidth/2);
 
         win.Draw();
         GUI.enabled = true;
-        GUI.DrawTexture(new Rect(0, 0, blockWidth, headWidth), Loader.GetTexture("menu_upper_left"));
-        GUI.DrawTexture(new Rect(blockWidth, 0, headHeight, headWidth), Loader.GetTexture("menu_upper_middle"));
-        GUI.Label(new Rect(blockWidth, headWidth * 0.1f, headHeight, headWidth), "DICTATOR", titleStyle);
-        GUI.DrawTexture(new Rect(blockWidth + headHeight, 0, blockWidth, headWidth), Loader.GetTexture("menu_upper_right"));
+        GUI.DrawTexture(new Rect(0, 0, blockWidth, headHeight), Loader.GetTexture("menu_upper_left"));
+        GUI.DrawTexture(new Rect(blockWidth, 0, headWidth, headHeight), Loader.GetTexture("menu_upper_middle"));
+        GUI.Label(new Rect(blockWidth, headHeight * 0.1f, headWidth, headHeight), "DICTATOR", titleStyle);
+        GUI.DrawTexture(new Rect(blockWidth + headWidth, 0, blockWidth, headHeight), Loader.GetTexture("menu_upper_right"));
 
-        var siz = UnityEngine.Screen.height * 0.1f;
-        if (GUI.Button(new Rect(UnityEngine.Screen.width - siz, siz * 0.2f, siz, siz), string.Empty, "settings")){
+        var settingsSize = UnityEngine.Screen.height * 0.1f;
+        if (GUI.Button(new Rect(UnityEngine.Screen.width - settingsSize, settingsSize * 0.2f, settingsSize, settingsSize), string.Empty, "settings")){
             win.ShowWindow("DrawOptions", true);
         }
 
@@ -162,26 +162,19 @@ public class MainMenu: MonoBehaviour{
 
     void DrawBorderButtons(){
         var h = buttonsHeight * 1.2f;
-        var rigthFlag = new GUIStyle("rightflag");
-        int shebadon = Mathf.RoundToInt(h * 0.1f);
-        rigthFlag.padding = new RectOffset(shebadon*5, shebadon, shebadon, shebadon);
-        rigthFlag.fontSize = Mathf.RoundToInt(UnityEngine.Screen.height * 0.05f);
-
-        var rightFlag = new GUIStyle("label");
-        rightFlag.normal.background = Loader.GetTexture("menu_share_fon");
-        shebadon = Mathf.RoundToInt(UnityEngine.Screen.height * 0.037f);
-        rightFlag.padding = new RectOffset(shebadon*4, shebadon*4, shebadon, shebadon);
+        var shareBarStyle = new GUIStyle("label");
+        shareBarStyle.normal.background = Loader.GetTexture("menu_share_fon");
+        int sharePadding = Mathf.RoundToInt(UnityEngine.Screen.height * 0.037f);
+        shareBarStyle.padding = new RectOffset(sharePadding*4, sharePadding*4, sharePadding, sharePadding);
 
         var optionsShare = new[]{GUILayout.Height(h), GUILayout.Width(h)};
 
-        // shebadon was reassigned to 3.7% of the screen height just above; this area and the share
-        // bar padding use that value, not the earlier one.
-        GUILayout.BeginArea(new Rect(0, UnityEngine.Screen.height - h - shebadon*2, UnityEngine.Screen.width, buttonsHeight * 2 + shebadon*2));
+        GUILayout.BeginArea(new Rect(0, UnityEngine.Screen.height - h - sharePadding*2, UnityEngine.Screen.width, buttonsHeight * 2 + sharePadding*2));
         GUILayout.BeginHorizontal();
         GUILayout.FlexibleSpace();
 
 
-        GUILayout.BeginHorizontal(string.Empty, rightFlag);
+        GUILayout.BeginHorizontal(string.Empty, shareBarStyle);
         if (GUILayout.Button(String.Empty, "t_button", optionsShare)){
             SGAnalytics.NewDesignEvent("Menu:Twitter");
             Application.OpenURL("https://twitter.com/example_studio");
@@ -203,27 +196,27 @@ public class MainMenu: MonoBehaviour{
         GUILayout.EndArea();
 
 
-        var bbsss = UnityEngine.Screen.height * 0.15f;
-        GUILayout.BeginArea(new Rect(0, 0, bbsss*1.5f, UnityEngine.Screen.height));
+        var flagHeight = UnityEngine.Screen.height * 0.15f;
+        GUILayout.BeginArea(new Rect(0, 0, flagHeight*1.5f, UnityEngine.Screen.height));
         GUILayout.Space(UnityEngine.Screen.height * 0.25f);
 
-        var mystylepacd = new GUIStyle();
-        mystylepacd.normal.background = Loader.GetTexture("menu_left_flag");
-        int mystylepacd1 = Mathf.RoundToInt(bbsss * 0.2f);
-        mystylepacd.alignment = TextAnchor.MiddleRight;
-        mystylepacd.padding = new RectOffset(mystylepacd1, mystylepacd1, mystylepacd1, mystylepacd1);
-        mystylepacd.stretchHeight = false;
-        mystylepacd.stretchWidth = true;
+        var addonFlagStyle = new GUIStyle();
+        addonFlagStyle.normal.background = Loader.GetTexture("menu_left_flag");
+        int addonFlagPadding = Mathf.RoundToInt(flagHeight * 0.2f);
+        addonFlagStyle.alignment = TextAnchor.MiddleRight;
+        addonFlagStyle.padding = new RectOffset(addonFlagPadding, addonFlagPadding, addonFlagPadding, addonFlagPadding);
+        addonFlagStyle.stretchHeight = false;
+        addonFlagStyle.stretchWidth = true;
         // Only add-on 0 is offered; each unpurchased add-on gets a flag button that opens its
-        // store item. The index is copied to ttt so the purchase callback keeps it.
+        // store item. The index is copied to addonId so the purchase callback keeps it.
         for (int i = 0; i < 1; i++){
             if (PlayerPrefs.GetInt("addon_purchased_" + i, 0) == 0){
-                if (GUILayout.Button(Loader.GetTexture("icons/addon_" + i), mystylepacd, GUILayout.Height(bbsss))){
+                if (GUILayout.Button(Loader.GetTexture("icons/addon_" + i), addonFlagStyle, GUILayout.Height(flagHeight))){
                     if (i == 0) SGAnalytics.NewDesignEvent("IAP:DLC:War");
-                    var ttt = i;
-                    IAPManager.Instance.Shop.ShowPurchase("dlc_" + ttt, false, () => {
-                        Debug.Log("Options.BuyAddon " + ttt);
-                        Options.BuyAddon(ttt);
+                    var addonId = i;
+                    IAPManager.Instance.Shop.ShowPurchase("dlc_" + addonId, false, () => {
+                        Debug.Log("Options.BuyAddon " + addonId);
+                        Options.BuyAddon(addonId);
                     });
                 }
                 
@@ -348,13 +341,13 @@ public class MainMenu: MonoBehaviour{
 
         GUILayout.FlexibleSpace();
 
-        var siz = new GUIStyle("center");
-        siz.wordWrap = true;
+        var messageStyle = new GUIStyle("center");
+        messageStyle.wordWrap = true;
         // While the confirmation message is set, it replaces the whole button column; ButtonBack
         // clears the message before it considers any window change, so Escape acts like "no" here.
         if (message == "start_new_game_message"){
             GUILayout.BeginVertical(String.Empty, "box");
-            GUILayout.Label(_(message), siz, GUILayout.ExpandWidth(true), GUILayout.Height(UnityEngine.Screen.height * 0.3f));
+            GUILayout.Label(_(message), messageStyle, GUILayout.ExpandWidth(true), GUILayout.Height(UnityEngine.Screen.height * 0.3f));
             GUILayout.BeginHorizontal();
             GUILayout.FlexibleSpace();
             if (GUIPlus.Button(_("yes"), "menuHardButton", GUILayout.Width(buttonsWidth * 0.4f), GUILayout.Height(buttonsHeight*0.8f))){
@@ -402,11 +395,11 @@ public class MainMenu: MonoBehaviour{
 
     void DiffBox(int diff){
 
-        var siz = new GUIStyle("left");
-        int shebadon = Mathf.RoundToInt(UnityEngine.Screen.height * 0.01f);
-        siz.padding = new RectOffset(shebadon*2, shebadon, shebadon, shebadon);
-        siz.fontSize = Mathf.RoundToInt(UnityEngine.Screen.height * 0.02f);
-        siz.wordWrap = true;
+        var descriptionStyle = new GUIStyle("left");
+        int descriptionPadding = Mathf.RoundToInt(UnityEngine.Screen.height * 0.01f);
+        descriptionStyle.padding = new RectOffset(descriptionPadding*2, descriptionPadding, descriptionPadding, descriptionPadding);
+        descriptionStyle.fontSize = Mathf.RoundToInt(UnityEngine.Screen.height * 0.02f);
+        descriptionStyle.wordWrap = true;
 
         float widSmall = UnityEngine.Screen.width * 0.27f;
 
@@ -415,7 +408,7 @@ public class MainMenu: MonoBehaviour{
         GUILayout.Label(Loader.GetTexture("diff_" + diff), "center", GUILayout.Width(widSmall), GUILayout.Height(widSmall * 0.9f));
         // The per-difficulty money amount is passed as a format argument to the localized
         // description, so Game.DiffMoney must have an entry for every difficulty drawn (0 to 2).
-        GUILayout.Label(_("desc_difficulty_" + diff, Game.DiffMoney[diff]), siz, GUILayout.Width(widSmall), GUILayout.Height(widSmall * 0.3f));
+        GUILayout.Label(_("desc_difficulty_" + diff, Game.DiffMoney[diff]), descriptionStyle, GUILayout.Width(widSmall), GUILayout.Height(widSmall * 0.3f));
         GUILayout.Space(5);
         GUILayout.EndVertical();
 
@@ -438,9 +431,9 @@ public class MainMenu: MonoBehaviour{
                 }else win.ShowWindow("DrawSelectAddons", true);
             }
         } else{
-            var mssg = new GUIStyle("box");
-            mssg.wordWrap = true;
-            if (GUI.Button(GUILayoutUtility.GetLastRect(), _("only_in_full"), mssg)){
+            var onlyInFullStyle = new GUIStyle("box");
+            onlyInFullStyle.wordWrap = true;
+            if (GUI.Button(GUILayoutUtility.GetLastRect(), _("only_in_full"), onlyInFullStyle)){
                 SGAnalytics.NewDesignEvent("IAP.Full.Difficulty");
                 BuyFullAction();
             }
@@ -461,9 +454,9 @@ public class MainMenu: MonoBehaviour{
         GUILayout.EndHorizontal();
         GUILayout.Space(UnityEngine.Screen.height * 0.05f);
         GUILayout.BeginHorizontal(String.Empty, "whitebutton");
-        var blackText = new GUIStyle("left");
-        blackText.normal.textColor = new Color32(200, 0, 0, 255);
-        if (GUIPlus.Button(new GUIContent(_("back"), Loader.GetTexture("arrow_backward")), blackText, GUILayout.Width(UnityEngine.Screen.width * 0.2f), GUILayout.Height(UnityEngine.Screen.height * 0.1f))){
+        var backStyle = new GUIStyle("left");
+        backStyle.normal.textColor = new Color32(200, 0, 0, 255);
+        if (GUIPlus.Button(new GUIContent(_("back"), Loader.GetTexture("arrow_backward")), backStyle, GUILayout.Width(UnityEngine.Screen.width * 0.2f), GUILayout.Height(UnityEngine.Screen.height * 0.1f))){
             ButtonBack();
         }
 
