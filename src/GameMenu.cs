@@ -5,28 +5,28 @@ using UnityEngine;
 /// slide position advances.
 /// </summary>
 public class GameMenu {
-	private Slider sli;
+	private Slider slider;
 	
 	public GameMenu() {
-		sli = new Slider();
+		slider = new Slider();
 	}
 	
 	public void Update() {
-		sli.Update();
+		slider.Update();
 	}
 	
 	/// <summary>
 	/// Slider.UnValue scales the offset: 1 puts the panel one full screen height above the top, 0
 	/// places it at rest. With a 1080 px screen and UnValue 0.5, Top is -540.
 	/// </summary>
-	private float Top { get { return -Screen.height * sli.UnValue; } }
+	private float Top { get { return -Screen.height * slider.UnValue; } }
 	
 	
 	private bool isLanguage;
 	public bool IsShow {
-		get { return sli.Show; }
+		get { return slider.Show; }
 		set { 
-			sli.Show = value; 
+			slider.Show = value; 
 			// Hiding always drops back to the main page, so the next opening never starts on the
 			// language list.
 			if (!value) isLanguage = false;
@@ -37,7 +37,7 @@ public class GameMenu {
 		float buttonHeight = Screen.height * 0.1f;
 		// Width follows screen height, not width, so the panel keeps its proportions across aspect
 		// ratios; at 1080 px height it is 648 px wide.
-		float Width = Screen.height * 0.6f;
+		float width = Screen.height * 0.6f;
 		
 		GUIStyle titleStyle = new GUIStyle("title");
 		titleStyle.alignment = TextAnchor.MiddleCenter;
@@ -46,14 +46,14 @@ public class GameMenu {
 		
 		int fontSize = Mathf.RoundToInt(Screen.height * 0.04f);
 		
-		GUIStyle buttonStyle = new GUIStyle(new GUIStyle() {
+		GUIStyle buttonStyle = new GUIStyle() {
 			alignment = TextAnchor.MiddleCenter,
 			normal = { 
 				background = Loader.GetTexture("settings_button"),
 				textColor = new Color32(180, 0, 0, 255)
 			},
 			fontSize = fontSize
-		});
+		};
 		buttonStyle.normal.background = Loader.GetTexture("menu_button");
 		buttonStyle.active.background = Loader.GetTexture("menu_button_a");
 		buttonStyle.active.textColor = Color.red;
@@ -73,13 +73,13 @@ public class GameMenu {
 		mainButtonStyle.wordWrap = false;
 		mainButtonStyle.fontSize = fontSize;
 		
-		GUIStyle desctiptionButtonStyle = new GUIStyle();
-		desctiptionButtonStyle.alignment = TextAnchor.MiddleLeft;
-		desctiptionButtonStyle.normal.textColor = new Color32(180, 0, 0, 255);
-		desctiptionButtonStyle.wordWrap = false;
-		desctiptionButtonStyle.fontSize = fontSize;
+		GUIStyle descriptionButtonStyle = new GUIStyle();
+		descriptionButtonStyle.alignment = TextAnchor.MiddleLeft;
+		descriptionButtonStyle.normal.textColor = new Color32(180, 0, 0, 255);
+		descriptionButtonStyle.wordWrap = false;
+		descriptionButtonStyle.fontSize = fontSize;
 		
-		GUILayout.BeginArea(new Rect(Screen.width / 2 - Width / 2, Top, Width, Screen.height));
+		GUILayout.BeginArea(new Rect(Screen.width / 2 - width / 2, Top, width, Screen.height));
 		GUILayout.Space(Screen.height * 0.15f);
 		GUILayout.BeginVertical();
 		
@@ -125,12 +125,12 @@ public class GameMenu {
 			// LANGUAGE
 			GUILayout.BeginHorizontal(string.Empty, buttonStyle);
 			GUILayout.Space(buttonHeight * 0.5f);
-			GUILayout.Label(L._("language") + ":", desctiptionButtonStyle, 
-				GUILayout.Height(buttonHeight), GUILayout.Width(Width * 0.3f)
+			GUILayout.Label(L._("language") + ":", descriptionButtonStyle, 
+				GUILayout.Height(buttonHeight), GUILayout.Width(width * 0.3f)
 			);
 			GUILayout.FlexibleSpace();
 			GUILayout.Label(L.Localization.CurrentLanguage.ToUpper(), selLangStyle,
-				GUILayout.Height(buttonHeight), GUILayout.Width(Width * 0.6f)
+				GUILayout.Height(buttonHeight), GUILayout.Width(width * 0.6f)
 			);
 			GUILayout.Space(buttonHeight * 0.5f);
 			GUILayout.EndHorizontal();
@@ -145,8 +145,8 @@ public class GameMenu {
 			// SOUND
 			GUILayout.BeginHorizontal(string.Empty, buttonStyle);
 			GUILayout.Space(buttonHeight * 0.5f);
-			GUILayout.Label(L._("sound") + ":", desctiptionButtonStyle,
-				GUILayout.Height(buttonHeight), GUILayout.Width(Width * 0.3f)
+			GUILayout.Label(L._("sound") + ":", descriptionButtonStyle,
+				GUILayout.Height(buttonHeight), GUILayout.Width(width * 0.3f)
 			);
 			GUILayout.FlexibleSpace();
 			if (Options.SoundEffects) {
@@ -159,7 +159,7 @@ public class GameMenu {
 			
 			// The label follows the current state before the toggle applies a change, so it lags
 			// by one frame.
-			Options.SoundEffects = GUILayout.Toggle(Options.SoundEffects, L._(Options.SoundEffects ? "on" : "off"), desctiptionButtonStyle,
+			Options.SoundEffects = GUILayout.Toggle(Options.SoundEffects, L._(Options.SoundEffects ? "on" : "off"), descriptionButtonStyle,
 				GUILayout.Height(buttonHeight)
 			);
 			
