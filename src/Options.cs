@@ -14,16 +14,16 @@ public class Options
 
 	public const float FixedDeltaTime = 0.02f;
 	
-	private static bool se;
+	private static bool soundEffects;
 	public static bool SoundEffects
 	{
 		get
 		{
-			return se;
+			return soundEffects;
 		}
 		set
 		{
-			if (se != value)
+			if (soundEffects != value)
 			{
 				PlayerPrefs.SetInt("SoundEffects", value ? 1 : 0);
 
@@ -32,7 +32,7 @@ public class Options
 					SoundManager.inst.StopAll();
 				}
 			}
-			se = value;
+			soundEffects = value;
 		}
 	}
 	
@@ -75,7 +75,7 @@ public class Options
 		var lang = def.Call<string>("getDisplayLanguage", us);
 		L.Init(PlayerPrefs.GetString("language", lang));
 
-		se = PlayerPrefs.GetInt("SoundEffects", 1) == 1;
+		soundEffects = PlayerPrefs.GetInt("SoundEffects", 1) == 1;
 		
 		Addons = new ListPlus<AddonClass>();
 		Addons.Add(new AddonTheWar(PlayerPrefs.GetInt("addon_purchased_0", 0)==1, 0));
@@ -92,7 +92,7 @@ public class Options
 		PlayerPrefs.Save();
 	}
 	
-	public static T DesrializeFromString<T>(string data)
+	public static T DeserializeFromString<T>(string data)
 	{
 		if (data == string.Empty) return default(T);
 
@@ -108,7 +108,7 @@ public class Options
 		}
 		catch (Exception ex)
 		{
-			Debug.LogError(string.Format("DesrializeFromString: {0}\r\n{1}", ex.Message, ex.StackTrace));
+			Debug.LogError(string.Format("DeserializeFromString: {0}\r\n{1}", ex.Message, ex.StackTrace));
 		}
 		return default(T);
 	}
