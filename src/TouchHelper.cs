@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 public class TouchHelper : MonoBehaviour
 {
-	Vector2 prewDrag;
+	Vector2 prevDrag;
 
 	public event System.Action<Vector2, int> OnDragEvent;
 	public event System.Action<Vector2, int> OnTouchDownEvent;
@@ -14,7 +14,7 @@ public class TouchHelper : MonoBehaviour
 	{
 		get
 		{
-			return prewDrag;
+			return prevDrag;
 		}
 	}
 	Dictionary<int, Touch> touches;
@@ -81,8 +81,8 @@ public class TouchHelper : MonoBehaviour
 		if (inertia.magnitude < 0.1f)
 			inertia = Vector2.zero;
 
-		scroll = prewDrag - scrollPos;
-		scrollPos = prewDrag;
+		scroll = prevDrag - scrollPos;
+		scrollPos = prevDrag;
 	}
 
 	void OnTouchUp(Vector2 pos, int id)
@@ -95,8 +95,8 @@ public class TouchHelper : MonoBehaviour
 	
 	void OnTouchDown(Vector2 pos, int id)
 	{
-		prewDrag = pos;
-		scrollPos = prewDrag;
+		prevDrag = pos;
+		scrollPos = prevDrag;
 		if (OnTouchDownEvent != null)
 		{
 			OnTouchDownEvent(pos, id);
@@ -105,8 +105,8 @@ public class TouchHelper : MonoBehaviour
 	
 	void OnDrag(Vector2 pos, int id)
 	{		
-		inertia = (pos - prewDrag) * Time.deltaTime;
-		prewDrag = pos;
+		inertia = (pos - prevDrag) * Time.deltaTime;
+		prevDrag = pos;
 		if(OnDragEvent != null)
 		{
 			OnDragEvent(pos, id);
