@@ -73,7 +73,7 @@ namespace DalriVex.Center
         /// The reward strip needs three things: a rewarded offer, a positive reward amount, and a
         /// downloaded icon. If any one is missing, the banner uses the full height.
         /// </summary>
-        private bool IsRewaredShow
+        private bool IsRewardShown
         {
             get { return showingPromo != null && showingPromo.rewarded && (sgCenterClient.MyRewardAmount > 0 && myRewardIcon != null); }
         }
@@ -133,19 +133,19 @@ namespace DalriVex.Center
         /// </summary>
         private static Rect FitToRect(Texture2D texture, Rect rect)
         {
-            float postImgScale = texture.width / (float)texture.height;
-            float targetScale = rect.width / rect.height;
+            float imageAspect = texture.width / (float)texture.height;
+            float targetAspect = rect.width / rect.height;
 
-            if (postImgScale > targetScale)
+            if (imageAspect > targetAspect)
             {
                 float w = rect.width;
-                float h = w / postImgScale;
+                float h = w / imageAspect;
                 return new Rect(0, (rect.height - h) * 0.5f, rect.width, h);
             }
             else
             {
                 float h = rect.height;
-                float w = postImgScale * h;
+                float w = imageAspect * h;
                 return new Rect((rect.width - w) * 0.5f, 0, w, rect.height);
             }
         }
@@ -195,7 +195,7 @@ namespace DalriVex.Center
             
             // The strip is 8% of the shorter screen side. Example: 1920x1080 gives 86.4 px.
             float rewardH = Mathf.Min(Screen.width, Screen.height) * 0.08f;
-            if (IsRewaredShow)
+            if (IsRewardShown)
             {
                 // Reserves the bottom strip for the reward line before fitting the banner.
                 bannerR = new Rect(bannerR.x, bannerR.y, bannerR.width, bannerR.height - rewardH);
@@ -231,7 +231,7 @@ namespace DalriVex.Center
                 GUI.DrawTexture(formatRect, texture);
             }
 
-            if (IsRewaredShow)
+            if (IsRewardShown)
             {
                 // GUI y runs downwards, so this area sits at the very bottom of the screen.
                 GUILayout.BeginArea(new Rect(0f, Screen.height - rewardH, Screen.width, rewardH));                
@@ -359,20 +359,20 @@ namespace DalriVex.Center
             {
                 for (int i = 0; i < 3; i++)
                 {
-                    PromoOffer poffer = new PromoOffer(offer);
-                    WWW www = new WWW(poffer.landscapeImageUrl);
-                    yield return www;
+                    PromoOffer promoOffer = new PromoOffer(offer);
+                    WWW landscapeWww = new WWW(promoOffer.landscapeImageUrl);
+                    yield return landscapeWww;
                     
-                    www.LoadImageIntoTexture(poffer.landscapeImage);
+                    landscapeWww.LoadImageIntoTexture(promoOffer.landscapeImage);
 
-                    WWW wwwp = new WWW(poffer.portraitImageUrl);
-                    yield return wwwp;
+                    WWW portraitWww = new WWW(promoOffer.portraitImageUrl);
+                    yield return portraitWww;
 
-                    wwwp.LoadImageIntoTexture(poffer.portraitImage);
+                    portraitWww.LoadImageIntoTexture(promoOffer.portraitImage);
 
-                    if (string.IsNullOrEmpty(www.error) && string.IsNullOrEmpty(wwwp.error))
+                    if (string.IsNullOrEmpty(landscapeWww.error) && string.IsNullOrEmpty(portraitWww.error))
                     {
-                        offers.Add(poffer);
+                        offers.Add(promoOffer);
                         break;
                     }
                     else
@@ -385,8 +385,7 @@ namespace DalriVex.Center
 
         private ScreenOrientation GetDeviceOrientation()
         {
-            var orientation = Screen.orientation;
-            return orientation;
+            return Screen.orientation;
         }
 
         private void FixedUpdate()
