@@ -32,16 +32,16 @@ namespace DalriVex.Center
             System.Action<string> errorInit = null;
 
             // Each handler unsubscribes itself so that it runs at most once.
-            successInit = new System.Action(() => {
+            successInit = () => {
                 GoogleIABManager.billingSupportedEvent -= successInit;
                 
                 Init();
-            });
-            errorInit = new System.Action<string>((string error) => {
+            };
+            errorInit = error => {
                 GoogleIABManager.billingNotSupportedEvent -= errorInit;
 
                 Debug.LogWarning("Biling is not supported on this device");
-            });
+            };
             
             GoogleIABManager.billingSupportedEvent += successInit;
             GoogleIABManager.billingNotSupportedEvent += errorInit;
@@ -51,12 +51,12 @@ namespace DalriVex.Center
         }
 
         private void Init() {
-            string[] pNames = SGCenter.instance.iapSettings.products;
+            string[] productNames = SGCenter.instance.iapSettings.products;
 
             // Get paths
-            var androidPaths = pNames.Select(p => SGCenter.instance.iapSettings.android.bundleName + "." + p)
+            var androidPaths = productNames.Select(p => SGCenter.instance.iapSettings.android.bundleName + "." + p)
                                      .ToArray();
-            var iosPaths = pNames.Select(p => SGCenter.instance.iapSettings.ios.bundleName + "." + p)
+            var iosPaths = productNames.Select(p => SGCenter.instance.iapSettings.ios.bundleName + "." + p)
                                  .ToArray();
 
             // Init IAP
