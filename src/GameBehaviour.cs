@@ -1353,19 +1353,19 @@ public class GameBehaviour : MonoBehaviour
         monthStyle.fontSize = (int)(Screen.height * 0.35f);
         monthStyle.normal.textColor = new Color32(150, 0, 0, 255);
 
-        GUIStyle monthStyle2 = new GUIStyle("center");
-        monthStyle2.fontSize = (int)(Screen.height * 0.08f);
-        monthStyle2.normal.textColor = Color.black;
+        GUIStyle monthCaptionStyle = new GUIStyle("center");
+        monthCaptionStyle.fontSize = (int)(Screen.height * 0.08f);
+        monthCaptionStyle.normal.textColor = Color.black;
 
         GUIStyle rStyle = new GUIStyle("left");
         rStyle.normal.textColor = new Color32(150, 0, 0, 255);
         GUIStyle lStyle = new GUIStyle("right");
         lStyle.normal.textColor = new Color32(150, 0, 0, 255);
         Vector2 textSize = monthStyle.CalcSize(new GUIContent(Game.inst.MonthCount.ToString()));
-        GUI.Label(new Rect(0, Screen.height*0.18f, Screen.width, Screen.height*0.2f), L._("new_month"), monthStyle2);
+        GUI.Label(new Rect(0, Screen.height*0.18f, Screen.width, Screen.height*0.2f), L._("new_month"), monthCaptionStyle);
         GUI.Label(new Rect((Screen.width / 2) - (textSize.x / 2), Screen.height * 0.3f, textSize.x, textSize.y), Game.inst.MonthCount.ToString(), monthStyle);
-        monthStyle2.fontSize = (int)(Screen.height * 0.04f);
-        GUI.Label(new Rect(0, Screen.height * 0.72f,Screen.width, Screen.height * 0.08f), L._("month_balance"), monthStyle2);
+        monthCaptionStyle.fontSize = (int)(Screen.height * 0.04f);
+        GUI.Label(new Rect(0, Screen.height * 0.72f,Screen.width, Screen.height * 0.08f), L._("month_balance"), monthCaptionStyle);
         float w = Screen.height* 0.65f;
         GUI.Label(new Rect((Screen.width / 2) - (w / 2), Screen.height * 0.81f, w, Screen.height * 0.05f), Game.inst.Money.ToString("#,0", nfi), lStyle);
         GUI.Label(new Rect((Screen.width / 2) - (w / 2), Screen.height * 0.81f, w, Screen.height * 0.05f), L._("current_balance"), rStyle);

@@ -527,14 +527,14 @@ public class MainMenu: MonoBehaviour{
             // The background is drawn from three pieces: a fixed left cap, a 0.7 screen-height gap
             // reserved for the text, and a 4-pixel right cap. backRect spans the gap between the
             // two caps, and the labels are placed inside it by hand, so they take no layout space.
-            var end1Rect = GUILayoutUtility.GetRect(h * 0.2f, h);
+            var leftCapRect = GUILayoutUtility.GetRect(h * 0.2f, h);
             GUILayout.Space(UnityEngine.Screen.height*0.7f);
-            var end2Rect = GUILayoutUtility.GetRect(4, h);
+            var rightCapRect = GUILayoutUtility.GetRect(4, h);
             
-            var backRect = new Rect(end1Rect.xMax, end1Rect.y, end2Rect.x - end1Rect.xMax, end1Rect.height);
-            GUI.DrawTexture(end1Rect, Loader.GetTexture("fat_button_pt_1"));
+            var backRect = new Rect(leftCapRect.xMax, leftCapRect.y, rightCapRect.x - leftCapRect.xMax, leftCapRect.height);
+            GUI.DrawTexture(leftCapRect, Loader.GetTexture("fat_button_pt_1"));
             GUI.DrawTexture(backRect, Loader.GetTexture("fat_button_pt_2"));
-            GUI.DrawTexture(end2Rect, Loader.GetTexture("fat_button_pt_3"));
+            GUI.DrawTexture(rightCapRect, Loader.GetTexture("fat_button_pt_3"));
             
             // The title takes the top 30% of the background and the description the remaining 70%.
             // Clipping keeps long text inside the strip.
