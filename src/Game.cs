@@ -783,14 +783,13 @@ public class Game
 			{
 				CreditStatus = CreditStatusEnum.Accepted;
 				CreditMoney = credit;
-				// Keys are built from the enum's int value, so the check below assumes the three
-				// lenders have those numbers.
+				// Keys are built from the enum's int value: credit_5 is Rumbia's.
 				PlayerPrefs.SetInt("credit_" + (int)frac, 1);
 				PlayerPrefs.Save();
 				
-				if (PlayerPrefs.GetInt("credit_5", 0) == 1 && 
-				    PlayerPrefs.GetInt("credit_6", 0) == 1 &&
-				    PlayerPrefs.GetInt("credit_7", 0) == 1)
+				if (PlayerPrefs.GetInt("credit_" + (int)FractionEnum.Rumbia, 0) == 1 && 
+				    PlayerPrefs.GetInt("credit_" + (int)FractionEnum.Russian, 0) == 1 &&
+				    PlayerPrefs.GetInt("credit_" + (int)FractionEnum.American, 0) == 1)
 				{
 					SGStoreGameServices.UnlockAchievement("YOUR_ACHIEVEMENT_ID_ALL_CREDITS", true);
 				}
