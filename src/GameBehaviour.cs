@@ -133,7 +133,7 @@ public class GameBehaviour : MonoBehaviour
     /// </summary>
     private void Start()
     {
-        TouchHelper.Instance.OnTouchDownEvent += (pos, arg2) =>
+        TouchHelper.Instance.OnTouchDownEvent += (pos, fingerId) =>
         {
             rightSlide = false;
             leftSlide = false;
@@ -141,7 +141,7 @@ public class GameBehaviour : MonoBehaviour
             startPos = pos;
             dragLen = 0;
         };
-        TouchHelper.Instance.OnTouchUpEvent += (pos, arg2) =>
+        TouchHelper.Instance.OnTouchUpEvent += (pos, fingerId) =>
         {
             float py = Mathf.Abs(pos.y - startPos.y);
             float px = Mathf.Abs(pos.x - startPos.x);
@@ -157,7 +157,7 @@ public class GameBehaviour : MonoBehaviour
         };
 
         // Any drag movement cancels a swipe that is still pending.
-        TouchHelper.Instance.OnDragEvent += (pos, arg2) =>
+        TouchHelper.Instance.OnDragEvent += (pos, fingerId) =>
         {
             dragLen += Vector2.Distance(pos, dragPos);
             dragPos = pos;

@@ -18,30 +18,30 @@ namespace DalriVex.Center
         public static string GetUnityVersion()
         {
             var result = string.Empty;
-            var l = Application.unityVersion.Split(".".ToCharArray());
-            for(int i = 0; i < l.Length; i++)
+            var parts = Application.unityVersion.Split(".".ToCharArray());
+            for(int i = 0; i < parts.Length; i++)
             {
                 int v = 0;
                 // A purely numeric part is kept whole. The first part starts the result without a
                 // leading dot.
-                if(int.TryParse(l[i], out v))
+                if(int.TryParse(parts[i], out v))
                 {
                     if (i == 0)
-                        result = l[i];
+                        result = parts[i];
                     else
-                        result += "." + l[i];
+                        result += "." + parts[i];
                 }
                 else
                 {
                     // A part with a suffix keeps only its leading digits: "5f1" splits into "5"
                     // and "1", giving ".5". A part that starts with a non-digit, or whose digits
                     // overflow int, is dropped.
-                    var l2 = System.Text.RegularExpressions.Regex.Split(l[i], "[^\\d]+");
-                    if(l2.Length > 0)
+                    var digitRuns = System.Text.RegularExpressions.Regex.Split(parts[i], "[^\\d]+");
+                    if(digitRuns.Length > 0)
                     {
-                        if(int.TryParse(l2[0], out v))
+                        if(int.TryParse(digitRuns[0], out v))
                         {
-                            result += "." + l2[0];
+                            result += "." + digitRuns[0];
                         }
                     }
                 }
