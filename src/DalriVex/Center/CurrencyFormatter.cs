@@ -369,29 +369,29 @@ namespace DalriVex.Center
             cultures = new Dictionary<string, CultureInfo>();
             // Splitting on '\n' alone leaves a trailing '\r' on the last column of each row. Only
             // the first two columns are used, so that column is never read.
-            var list = culturesText.Split(new char[] { '\n' });
-            foreach (var r in list) {
+            var rows = culturesText.Split(new char[] { '\n' });
+            foreach (var row in rows) {
                 // RemoveEmptyEntries keeps an empty column from two adjacent tabs from shifting
-                // the culture name off index 1. An empty row gives an empty array, so d[1] throws
-                // into the catch below.
-                var d = r.Split(new char[] { '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                // the culture name off index 1. An empty row gives an empty array, so columns[1]
+                // throws into the catch below.
+                var columns = row.Split(new char[] { '\t' }, StringSplitOptions.RemoveEmptyEntries);
                 // Spaces in the culture name are dropped first, so "en - US" loads as "en-US".
                 // Any failure for one row is caught here, whether it has fewer than two columns
                 // or a culture name that CultureInfo rejects. That row is skipped with a warning,
                 // and its code falls back to the plain format in FormatCurrency unless a later row
                 // for the same code loads.
                 try {
-                    var culture = new CultureInfo(d[1].Replace(" ", ""));
+                    var culture = new CultureInfo(columns[1].Replace(" ", ""));
 
                     // A duplicate is only detected for a row whose culture loaded; the warning
                     // logs the whole ignored row.
-                    if (!cultures.ContainsKey(d[0])) {
-                        cultures.Add(d[0], culture);
+                    if (!cultures.ContainsKey(columns[0])) {
+                        cultures.Add(columns[0], culture);
                     } else {
-                        Debug.LogWarning(string.Format("ERROR in load cultures. {0} is have multiply cultures: {1}", d[0], r));
+                        Debug.LogWarning(string.Format("ERROR in load cultures. {0} is have multiply cultures: {1}", columns[0], row));
                     }
                 } catch (System.Exception e) {
-                    Debug.LogWarning(string.Format("ERROR in load cultures. Skipped {0}: {1}", r, e.Message));
+                    Debug.LogWarning(string.Format("ERROR in load cultures. Skipped {0}: {1}", row, e.Message));
                 }
             }
         }
